@@ -1,0 +1,92 @@
+// The start program: plays the part of the Unity player. It registers the scene builders and the placeholder prefab and
+// clip tables, loads the title scene and reads commands from standard input, one a line.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace play
+{
+    public static class Program
+    {
+        public const string Help = "commands: up, down, left, right, ok, back, type TEXT, wait SECONDS, look, quit";
+
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = System.Text.Encoding.UTF8;
+            string prefs = args.Length > 1 && args[0] == "--prefs" ? args[1] : Path.Combine(AppContext.BaseDirectory, "playerprefs.txt");
+            Start(prefs);
+            Console.WriteLine(Help);
+            string line;
+            while (!Engine.Quit && (line = Console.ReadLine()) != null)
+            {
+                string output = Command(line);
+                if (output.Length > 0) Console.WriteLine(output);
+            }
+            PlayerPrefs.Save();
+            Console.WriteLine("[quit]");
+            return 0;
+        }
+
+        /// <summary>A fresh world with the scenes registered and the title scene loaded.</summary>
+        public static void Start(string prefsFile, string resourcesDir = null)
+        {
+            Engine.Reset(prefsFile, resourcesDir);
+            Scenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Title);
+            Engine.Step();
+        }
+
+        /// <summary>Runs one command; returns what it prints.</summary>
+        public static string Command(string line)
+        {
+            line = line.Trim();
+            string word = line.Split(' ')[0].ToLowerInvariant();
+            string rest = line.Length > word.Length ? line.Substring(word.Length + 1) : "";
+            string scene = Engine.ActiveScene;
+            switch (word)
+            {
+                case "up": Press(KeyCode.UpArrow); break;
+                case "down": Press(KeyCode.DownArrow); break;
+                case "left": Press(KeyCode.LeftArrow); break;
+                case "right": Press(KeyCode.RightArrow); break;
+                case "ok": Press(KeyCode.Return); break;
+                case "back": Press(KeyCode.Escape); break;
+                case "type": Engine.Type(rest); Engine.Step(); break;
+                case "wait":
+                    if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s)) return "wait SECONDS";
+                    Engine.Run(s); break;
+                case "look": return Look();
+                case "quit": Application.Quit(); return "";
+                case "": return "";
+                default: return Help;
+            }
+            return Engine.ActiveScene != scene ? "[scene " + Engine.ActiveScene + "]" : "";
+        }
+
+        /// <summary>A key press: the frame that reads it, then a third of a second for what it starts.</summary>
+        static void Press(KeyCode k) { Engine.PressKey(k); Engine.Run(1f / 3f); }
+
+        /// <summary>The text of every active Text under the canvas, and the focused button.</summary>
+        public static string Look()
+        {
+            var sb = new System.Text.StringBuilder();
+            foreach (var root in Engine.Roots().Where(r => r.activeSelf))
+                Walk(root.transform, "", sb);
+            var btn = UIControl.NowShowControlUITV ? UIControl.NowShowControlUITV.nowBtn : null;
+            sb.Append("focus: " + (btn ? PathOf(btn.transform) : "none"));
+            return sb.ToString();
+        }
+        static void Walk(Transform t, string path, System.Text.StringBuilder sb)
+        {
+            path = path.Length == 0 ? t.name : path + "/" + t.name;
+            var text = Engine.Peek<Text>(t.gameObject);
+            if (text != null && text.enabled && text.text.Length > 0) sb.AppendLine(path + ": " + text.text.Replace("\n", " | "));
+            var input = Engine.Peek<InputField>(t.gameObject);
+            if (input != null) sb.AppendLine(path + ": [" + input.text + "]");
+            foreach (Transform c in t) if (c.gameObject.activeSelf) Walk(c, path, sb);
+        }
+        public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+}
