@@ -11,4 +11,6 @@ public class PanelBase
     {
         transform.gameObject.SetActive(b);
     }
+
+    public void Show() { Show(true); }
 }

@@ -272,7 +272,7 @@ namespace minifight
         /// </summary>
         /// <returns><c>true</c>, if monster dead was checked, <c>false</c> otherwise.</returns>
         /// <param name="check">If set to <c>true</c> check.</param>
-        public bool checkMonsterDead(bool check)
+        public bool checkMonsterDead(bool check = false)
         {
             bool allHpIsZero = true;
             for (int i = 0; i < monsterlist.Count; i++)

@@ -301,7 +301,7 @@ namespace minifight
             animator.SetBool("Run", false);
             canAttack = true;
         }
-        public void LoseHp(int att, SkillInfo skill, int skillv, float crital, Player player, bool hitBack = true, bool isSpecialAtt = true)
+        public void LoseHp(int att, SkillInfo skill, int skillv, float crital, Player player = null, bool hitBack = true, bool isSpecialAtt = true)
         {
             if (player)
             {
@@ -502,7 +502,7 @@ namespace minifight
             {
                 // With itempay, gold drops only in non-Common levels and only from non-boss
                 // enemies.
-                if (GameManager.GetInstance().levelType != LevelType.Common && info.boss == 0)
+                if (GameManager.GetInstance().levelType != LevelType.Normal && info.boss == 0)
                 {
                     if (Time.timeScale == 1)
                     {
@@ -581,7 +581,7 @@ namespace minifight
             {
                 GameManager.GetInstance().bossFight = false;
             }
-            if (GameManager.GetInstance().levelType == LevelType.Common)
+            if (GameManager.GetInstance().levelType == LevelType.Normal)
             {
                 PlayerPrefs.SetInt("minikillonce", PlayerPrefs.GetInt("minikillonce", 0) + 1);
             }
@@ -607,7 +607,7 @@ namespace minifight
                 PlayerPrefs.SetInt("mini_Boss" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), 1);
                 int floor = GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50;
 
-                if (GameManager.GetInstance().levelType == LevelType.Common)
+                if (GameManager.GetInstance().levelType == LevelType.Normal)
                 {
                     //创建宝箱
                     GameObject boxitem = Resources.Load("mini/box") as GameObject;
@@ -705,7 +705,7 @@ namespace minifight
 
         private void GetItem()
         {
-            if (GameManager.GetInstance().levelType == LevelType.Common)
+            if (GameManager.GetInstance().levelType == LevelType.Normal)
             {
                 PlayerPrefs.SetInt("miniItem" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), PlayerPrefs.GetInt("miniItem" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), 0) + 1);
                 PlayerPrefs.Save();
@@ -759,7 +759,7 @@ namespace minifight
                 }
                 if (!noAward)
                 {
-                    if (GameManager.GetInstance().levelType == LevelType.Common)
+                    if (GameManager.GetInstance().levelType == LevelType.Normal)
                     {
                         PlayerPrefs.SetInt("mini_monsterStartIndex", PlayerPrefs.GetInt("mini_monsterStartIndex", 0) + 1);
                     }
@@ -809,7 +809,7 @@ namespace minifight
 
                 if (!noAward)
                 {
-                    if (GameManager.GetInstance().levelType != LevelType.Common)
+                    if (GameManager.GetInstance().levelType != LevelType.Normal)
                     {
                         switch (Random.Range(0, 3))
                         {
@@ -861,7 +861,7 @@ namespace minifight
                                 {
                                     GetItem();
 
-                                    if (GameManager.GetInstance().levelType == LevelType.Common)
+                                    if (GameManager.GetInstance().levelType == LevelType.Normal)
                                     {
                                         if (Time.timeScale == 1)
                                         {

@@ -25,7 +25,7 @@ namespace minifight
         /// Battle panels keep their widgets under a "have" child and the other panels keep them
         /// directly under t, so the lookup paths differ.
         /// </summary>
-        public void Init(Transform t, bool isbattle, int topIndex = 0)
+        public void Init(Transform t, bool isbattle = false, int topIndex = 0)
         {
             battleui = isbattle;
             transform = t;
