@@ -65,10 +65,7 @@ public class ControlUITV : MonoBehaviour
     // showed it, so it is not handled here as well
     int shownFrame = -1;
 
-    /// <summary>
-    /// Input.GetKeyDown for the box's channel. On the cyber channel the remote's OK may also come
-    /// as keypad Enter and its back key as Backspace, so those count there too.
-    /// </summary>
+    /// <summary>Input.GetKeyDown for the box's channel.</summary>
     public static bool GetKeyDownForChannel(KeyCode key)
     {
         return Input.GetKeyDown(key);

@@ -500,7 +500,7 @@ namespace minifight
             }
             else
             {
-                // With itempay, gold drops only in non-Common levels and only from non-boss
+                // With itempay, gold drops only in non-Normal levels and only from non-boss
                 // enemies.
                 if (GameManager.GetInstance().levelType != LevelType.Normal && info.boss == 0)
                 {
@@ -796,7 +796,7 @@ namespace minifight
                 Destroy(hpui.gameObject);
             GetComponent<Collider>().enabled = false;
             DieAni();
-            // Boss type 1 resets the heroes and, outside Common levels, drops one random item.
+            // Boss type 1 resets the heroes and, outside Normal levels, drops one random item.
             if (info.boss == 1)
             {
                 for (int i = 0; i < GameManager.GetInstance().playerlist.Count; i++)
