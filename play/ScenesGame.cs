@@ -68,7 +68,8 @@ namespace play
             Child(loading, "Image").gameObject.AddComponent<Image>();
             for (int i = 1; i <= 3; i++) Label(Child(canvas, "TalkObj" + i), "Text");
             var skip = Child(canvas, "SkipPanel");
-            Control(skip, Btn(skip, "Button"), Btn(skip, "close")).backBtn = skip.FindChild("close").GetComponent<TVBtn>();
+            var resume = Btn(skip, "close");
+            Control(skip, Btn(skip, "Button"), resume).backBtn = resume;
             Child(skip, "Button/choose").gameObject.AddComponent<SkeletonGraphic>();
             Child(skip, "close/choose").gameObject.AddComponent<SkeletonGraphic>();
             float[] x = { 40, 0, 0 }, z = { 0, -1, 1 };
@@ -104,9 +105,12 @@ namespace play
                 var v = Root(villagerName[i], typeof(Animator), typeof(Villager)).GetComponent<Villager>();
                 v.levelType = villagerType[i];
             }
-            for (int i = 1; i <= 3; i++) Place(Hero(new GameObject("Player" + i)).transform, -1.5f * (i == 1 ? 0 : 1), 0, i == 2 ? -1 : i == 3 ? 1 : 0);
-            var pet = Root("petFather", typeof(Pet)).transform;
-            Child(pet, "Shadow");
+            float[] z = { 0, -1, 1 };
+            for (int i = 0; i < 3; i++) Place(Hero(new GameObject("Player" + (i + 1))).transform, i == 0 ? 0 : -1.5f, 0, z[i]);
+            // the pet keeps pace with the heroes: a hero who takes the front goes to the pet's x - 0.6 (Player.GotoFront)
+            var pet = Root("petFather", typeof(Pet)).GetComponent<Pet>();
+            pet.speed = 10;
+            Child(pet.transform, "Shadow");
 
             Root("GameManager", typeof(GameManager));
             BuildCanvas();
@@ -203,10 +207,9 @@ namespace play
             Control(win, Btn(win, "continue"));
 
             // popups
-            var notice = Hidden(canvas, "notice").transform;
-            Control(notice, Btn(notice, "Button"), Btn(notice, "CancelButton")).backBtn = notice.FindChild("CancelButton").GetComponent<TVBtn>();
-            Label(notice, "Text");
-            Label(notice, "Title");
+            Panel(canvas, "notice", "CancelButton", "Button", "CancelButton");
+            Label(canvas, "notice/Text");
+            Label(canvas, "notice/Title");
             Panel(canvas, "getorupequip", null, "Button");
             Panel(canvas, "mysteryboxpanel", "ButtonClose", "ButtonBuy", "ButtonClose");
             Child(canvas, "mysteryboxpanel/New SkeletonGraphic").gameObject.AddComponent<SkeletonGraphic>();
@@ -226,8 +229,7 @@ namespace play
             // ranking
             var rank = Panel(canvas, "topPanel", "quitbtn", "quitbtn");
             for (int i = 0; i < 10; i++) { Row(Child(rank, "top01/grid/" + i)); Row(Child(rank, "top02/grid/" + i)); }
-            var topChoose = Child(canvas, "topChoose");
-            Control(topChoose, Btn(topChoose, "LevelTop"), Btn(topChoose, "KillTop"), Btn(topChoose, "quitbtn")).backBtn = topChoose.FindChild("quitbtn").GetComponent<TVBtn>();
+            Panel(canvas, "topChoose", "quitbtn", "LevelTop", "KillTop", "quitbtn");   // UIManager hides it itself
 
             // hero detail: its table (skills or attribute shop) is made by the code
             var detail = Panel(canvas, "herodetail", "close");
@@ -268,7 +270,7 @@ namespace play
             var list = Child(equip, "ListUI");
             list.gameObject.AddComponent<ControlUITV>();
             for (int i = 1; i <= 12; i++) Btn(list, "equipIcon_" + i);
-            Hidden(canvas, "shoppanel");
+            Panel(canvas, "shoppanel", "close");   // ShopPanel fills its table with the pay packs
 
             // UIManager wakes after GameManager and starts after it (it reads GameManager's settings and players)
             canvas.gameObject.AddComponent<UIManager>();

@@ -61,11 +61,13 @@ namespace UnityEngine
         public string CurrentState => clipState ?? (GetBool("Run") ? "Run" : defaultState);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = CurrentState };
 
+        /// <summary>A clip whose event has not come yet is not cut short by a trigger; triggers wait, in the order they were set.</summary>
+        bool EventPending() => clipState != null && !eventSent && Engine.clips.TryGetValue(clipState, out var c) && c.method != null;
         void Enter(string state) { clipState = state; clipTime = 0; eventSent = false; }
 
         internal override void Tick(float dt)
         {
-            if (triggers.Count > 0) { Enter(triggers[triggers.Count - 1]); triggers.Clear(); }
+            if (triggers.Count > 0 && !EventPending()) { Enter(triggers[0]); triggers.RemoveAt(0); }
             if (clipState == null) return;
             dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : dt) * speed;
             if (dt <= 0) return;

@@ -392,7 +392,7 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var k = (Component)MemberwiseCopy(c);
                 k.gameObjectField = g;
-                if (k is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.coroutines.Clear(); }
+                if (k is MonoBehaviour mb) { mb.awoken = false; mb.started = false; }
                 g.components.Add(k);
                 map[c] = k; made.Add(k);
             }
@@ -410,10 +410,11 @@ namespace UnityEngine
             for (System.Type t = o.GetType(); t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly && f.DeclaringType.Assembly == typeof(Engine).Assembly) continue;
-                    if (f.Name == "coroutines" || f.Name == "gameObjectField") continue;
+                    if (f.Name == "gameObjectField") continue;
+                    if (f.Name == "coroutines") { f.SetValue(o, new List<Coroutine>()); continue; }
                     object v = f.GetValue(o);
                     if (v == null) continue;
+                    if (v is IDictionary) { f.SetValue(o, Activator.CreateInstance(v.GetType(), v)); continue; }
                     if (v is Object uo) { if (map.TryGetValue(uo, out var m)) f.SetValue(o, m); }
                     else if (v is Array arr && !f.FieldType.GetElementType().IsPrimitive)
                     {
