@@ -95,12 +95,14 @@ namespace play
         /// <summary>A key press: the frame that reads it, then a third of a second for what it starts.</summary>
         static void Press(KeyCode k) { Engine.PressKey(k); Engine.Run(1f / 3f); }
 
-        /// <summary>The text of every active Text under the canvas, and the focused button.</summary>
+        /// <summary>The text of every active Text and the value of every active Slider under the canvas, what stands on
+        /// the field (heroes, pet, monsters, villagers, boxes and drops, left to right), and the focused button.</summary>
         public static string Look()
         {
             var sb = new System.Text.StringBuilder();
             foreach (var root in Engine.Roots().Where(r => r.activeSelf))
                 Walk(root.transform, "", sb);
+            Field(sb);
             var btn = UIControl.NowShowControlUITV ? UIControl.NowShowControlUITV.nowBtn : null;
             sb.Append("focus: " + (btn ? PathOf(btn.transform) : "none"));
             return sb.ToString();
@@ -112,7 +114,40 @@ namespace play
             if (text != null && text.enabled && text.text.Length > 0) sb.AppendLine(path + ": " + text.text.Replace("\n", " | "));
             var input = Engine.Peek<InputField>(t.gameObject);
             if (input != null) sb.AppendLine(path + ": [" + input.text + "]");
+            var slider = Engine.Peek<Slider>(t.gameObject);
+            if (slider != null) sb.AppendLine(path + ": slider " + slider.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
             foreach (Transform c in t) if (c.gameObject.activeSelf) Walk(c, path, sb);
+        }
+        static void Field(System.Text.StringBuilder sb)
+        {
+            var seen = new System.Collections.Generic.List<GameObject>();
+            foreach (var root in Engine.Roots().Where(r => r.activeSelf)) Actors(root.transform, seen);
+            if (seen.Count > 0) sb.AppendLine("field: " + string.Join(" | ", seen.OrderBy(g => g.transform.position.x).Select(Thing)));
+        }
+        static void Actors(Transform t, System.Collections.Generic.List<GameObject> seen)
+        {
+            var g = t.gameObject;
+            if (Engine.Peek<minifight.Player>(g) != null || Engine.Peek<minifight.Monster>(g) != null || Engine.Peek<minifight.Pet>(g) != null
+                || Engine.Peek<minifight.Villager>(g) != null || Engine.Peek<minifight.Coin>(g) != null) seen.Add(g);
+            foreach (Transform c in t) if (c.gameObject.activeSelf) Actors(c, seen);
+        }
+        static Animator AnimatorIn(Transform t)
+        {
+            var a = Engine.Peek<Animator>(t.gameObject);
+            foreach (Transform c in t) if (a == null && c.gameObject.activeSelf) a = AnimatorIn(c);
+            return a;
+        }
+        /// <summary>One thing on the field: name, x, animation state, and for heroes and monsters the name and hit points.</summary>
+        static string Thing(GameObject g)
+        {
+            string s = g.name + " x" + g.transform.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
+            var anim = AnimatorIn(g.transform);
+            if (anim != null) s += " " + anim.CurrentState;
+            var m = Engine.Peek<minifight.Monster>(g);
+            var a = Engine.Peek<minifight.Player>(g)?.attribute ?? m?.attribute;
+            if (m?.info != null) s += " " + m.info.name;
+            if (a != null) s += " hp " + a.hp + "/" + a.maxhp;
+            return s;
         }
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
