@@ -96,7 +96,7 @@ namespace play
         static void Press(KeyCode k) { Engine.PressKey(k); Engine.Run(1f / 3f); }
 
         /// <summary>The text of every active Text and the value of every active Slider under the canvas, what stands on
-        /// the field (heroes, pet, monsters, villagers, boxes and drops, left to right), and the focused button.</summary>
+        /// the field (heroes, pet, monsters, villagers, boxes and drops, left to right), and the focused button (when it is on screen).</summary>
         public static string Look()
         {
             var sb = new System.Text.StringBuilder();
@@ -104,6 +104,7 @@ namespace play
                 Walk(root.transform, "", sb);
             Field(sb);
             var btn = UIControl.NowShowControlUITV ? UIControl.NowShowControlUITV.nowBtn : null;
+            if (btn && !btn.gameObject.activeInHierarchy) btn = null;   // a hidden panel's button is not on screen
             sb.Append("focus: " + (btn ? PathOf(btn.transform) : "none"));
             return sb.ToString();
         }
@@ -137,7 +138,7 @@ namespace play
             foreach (Transform c in t) if (a == null && c.gameObject.activeSelf) a = AnimatorIn(c);
             return a;
         }
-        /// <summary>One thing on the field: name, x, animation state, and for heroes and monsters the name and hit points.</summary>
+        /// <summary>One thing on the field: name, x, animation state, and for heroes and monsters the name, hit points, a stun or a shield.</summary>
         static string Thing(GameObject g)
         {
             string s = g.name + " x" + g.transform.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
@@ -147,6 +148,8 @@ namespace play
             var a = Engine.Peek<minifight.Player>(g)?.attribute ?? m?.attribute;
             if (m?.info != null) s += " " + m.info.name;
             if (a != null) s += " hp " + a.hp + "/" + a.maxhp;
+            if (m != null && anim != null && anim.GetBool("Stunned")) s += " stunned";
+            if (Engine.Peek<minifight.Player>(g) != null && g.transform.Cast<Transform>().Any(c => c.name == "Protect" && c.gameObject.activeSelf)) s += " shield";
             return s;
         }
         public static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
