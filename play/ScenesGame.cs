@@ -136,7 +136,7 @@ namespace play
             foreach (var b in row)
             {
                 Label(b.transform, "cd");
-                Child(b.transform, "choose/Tips");
+                Child(Hidden(b.transform, "choose").transform, "Tips");   // the highlight with its tip shows on the focused button
                 Child(b.transform, "icon").gameObject.AddComponent<Image>();
                 Child(b.transform, "Image").gameObject.AddComponent<Image>();
             }
