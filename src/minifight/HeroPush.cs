@@ -73,10 +73,10 @@ namespace minifight
 				else
 				{
 					AudioManager.Instance.PlayEffectMusic("wrong");
-					NoticePanel.GetInstance().Refresh("招募失败", "钻石不足！", false, null);
 					// Without paid items, a failed recruit also closes the popup. With paid items
 					// it stays open for the top-up notice.
 					Show(false);
+					NoticePanel.GetInstance().Refresh("招募失败", "钻石不足！", false, null);
 				}
 			}
 		}
