@@ -231,8 +231,9 @@ namespace play
             for (int i = 0; i < 10; i++) { Row(Child(rank, "top01/grid/" + i)); Row(Child(rank, "top02/grid/" + i)); }
             Panel(canvas, "topChoose", "quitbtn", "LevelTop", "KillTop", "quitbtn");   // UIManager hides it itself
 
-            // hero detail: its table (skills or attribute shop) is made by the code
-            var detail = Panel(canvas, "herodetail", "close");
+            // hero detail: the code remakes its table (skills or attribute shop); the scene's holds the skill buttons,
+            // whose focus Refresh reads on first opening
+            var detail = Panel(canvas, "herodetail", "close", "SkillPanel/Skill1/Button", "SkillPanel/Skill2/Button", "SkillPanel/Skill3/Button");
             for (int i = 1; i <= 3; i++)
             {
                 Btn(detail, "SkillPanel/Skill" + i + "/Button");
