@@ -103,13 +103,14 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		localdata.Init("portaldata.db");
-		GSDK.Instance.Initialize (null);
-		GSDKpay.GetInstance ().Init ();
 		if(itempay){
+			GSDK.Instance.Initialize (null);
+			GSDKpay.GetInstance ().Init ();
 			// The saved guide step is read only when itempay is on. Otherwise GuideIndex stays -1,
 			// so none of the guide branches in LoadLevel can match.
 			GuideIndex=PlayerPrefs.GetInt("mini_new_guide",0);
 		}
+		else GSDKpay.GetInstance ().Init ();   // the awakening prompt (BuyNoticePanel) reads its product list in every build
 		smallTop = GameObject.Find("Canvas").transform.FindChild("SmallTop").gameObject;
 		smallTop.GetComponentInChildren<Button>().onClick.AddListener(GotoWinPanel);
 		Transform grid = smallTop.transform.FindChild ("grid");
