@@ -110,6 +110,7 @@ public class GameManager : MonoBehaviour
 			// so none of the guide branches in LoadLevel can match.
 			GuideIndex=PlayerPrefs.GetInt("mini_new_guide",0);
 		}
+		else GSDKpay.GetInstance ().Init ();   // the awakening prompt (BuyNoticePanel) reads its product list in every build
 		smallTop = GameObject.Find("Canvas").transform.FindChild("SmallTop").gameObject;
 		smallTop.GetComponentInChildren<Button>().onClick.AddListener(GotoWinPanel);
 		Transform grid = smallTop.transform.FindChild ("grid");
