@@ -10,9 +10,9 @@ namespace tests
     public class ShopGuideTests
     {
         /// <summary>A saved game with one hero at a floor (guide: mini_new_guide, 11 = finished).</summary>
-        static Game Saved(int floor, int maxfloor, int coin, int guide, string extra = "")
+        static Game Saved(int floor, int maxfloor, int coin, int guide, string extra = "", int itempay = 1)
         {
-            var g = new Game();
+            var g = new Game(itempay);
             Write(g, floor, maxfloor, coin, guide, extra);
             return g;
         }
@@ -20,7 +20,7 @@ namespace tests
             File.WriteAllText(g.Prefs, "s\tmininame\t勇者\ns\tGuideZero\t1\ni\tmini_new_guide\t" + guide + "\n" + extra +
                 "s\ttest_playerinfo\t{\"floor\":" + floor + ",\"maxfloor\":" + maxfloor + ",\"coin\":" + coin + ",\"deadtime\":\"\"," +
                 "\"hero\":[{\"id\":1,\"lv\":1,\"exp\":0,\"hp\":440,\"awake\":false,\"skill\":\"1,1,0,0\"}],\"pet\":[" +
-                string.Join(",", Enumerable.Range(1, 5).Select(i => "{\"id\":" + i + ",\"lv\":1,\"exp\":0,\"att\":20}")) + "]}\n");
+                string.Join(",", Enumerable.Range(1, 5).Select(i => "{\"id\":" + i + ",\"lv\":1,\"exp\":0,\"att\":" + (15 + 5 * i) + "}")) + "]}\n");
 
         /// <summary>From the title to the floor, then up opens the menu on its n-th button.</summary>
         static void Menu(Game g, int n)
@@ -64,17 +64,20 @@ namespace tests
         {
             using var g = Saved(10, 10, 300, 11);
             Menu(g, 3);
-            g.Do("ok", "right", "ok");
-            Sees(g, "冰晶狐已加入战斗", "account/coin: 100");
-            Assert.Equal(1, PlayerPrefs.GetInt("mini_pet_have2"));
-            g.Do("ok", "down", "ok");
-            Sees(g, "petDetail/attribute/name: 冰晶狐");
-            g.Do("back", "left", "up", "ok");
-            Sees(g, "火焰龙宝宝已加入战斗", "account/coin: 100");
-            Assert.Equal(0, PlayerPrefs.GetInt("mini_pet"));
+            g.Do("ok", "ok");   // the first pet is free, and its notice ends with the guide's closing words
+            Sees(g, "火焰龙宝宝已加入战斗", "account/coin: 300");
             g.Do("ok");
             Assert.Contains("你已经完成了本次引导", Until(g, "继续游戏吧！"));
-            g.Do("ok");
+            g.Do("ok", "up", "ok", "right", "ok");
+            Sees(g, "冰晶狐已加入战斗", "account/coin: 100");
+            Assert.Equal(1, PlayerPrefs.GetInt("mini_pet_have2"));
+            g.Do("ok", "left", "ok");   // choose the first again
+            Sees(g, "火焰龙宝宝已加入战斗");
+            Assert.Equal(0, PlayerPrefs.GetInt("mini_pet"));
+            g.Do("ok", "right", "down", "ok");
+            Sees(g, "petDetail/attribute/name: 冰晶狐", "petDetail/attribute/att: 25");
+            g.Do("back", "back", "back");
+            Focus(g, "battleui/skill/Button1");
             Assert.Equal(1, GameObject.Find("petFather").GetComponentInChildren<minifight.petAtt>().petIndex);
             bool hit = false;   // the pet's attack event strikes a monster with the pet's effect
             for (int i = 0; i < 60 && !hit; i++) { g.Do("wait 1"); hit = Engine.Roots().Any(r => r.name == "pet01fx(Clone)"); }
@@ -125,12 +128,12 @@ namespace tests
         [Fact]
         public void J30_quit_from_the_menu_asks_first()
         {
-            using var g = Saved(1, 1, 0, 11);
-            Menu(g, 7);
+            using var g = Saved(1, 1, 0, 11, itempay: 0);   // the menu without pets, shop and gift code
+            Menu(g, 4);
             g.Do("ok");
             Sees(g, "是否要退出游戏？");
             g.Do("right", "ok");
-            Focus(g, "menuDanDian/quitbtn");
+            Focus(g, "menu/quitbtn");
             Assert.False(Engine.Quit);
             g.Do("ok", "ok");
             Assert.True(Engine.Quit);
