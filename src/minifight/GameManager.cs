@@ -174,9 +174,10 @@ public class GameManager : MonoBehaviour
 				}
 			}
 		}
-		// Gold held in mini_temp_gold is credited at start whenever it is above zero.
+		// Gold held in mini_temp_gold is credited at start whenever it is above zero, and taken
+		// out of it (isTask) in both builds, so it is credited once.
 		if (PlayerPrefs.GetInt ("mini_temp_gold") > 0) {
-			savedata.AddGold(PlayerPrefs.GetInt ("mini_temp_gold"),true,false,false);
+			savedata.AddGold(PlayerPrefs.GetInt ("mini_temp_gold"),true,true,false);
 		}
 		for(int i = 0;i<3;i++){
 			// This loop ends only once EatItem lowers the stored tempItemNum count for that slot.

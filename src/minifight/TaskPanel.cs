@@ -288,9 +288,9 @@ namespace minifight
                     fly(() =>
                     {
                         AudioManager.Instance.PlayEffectMusic("getItem", 0, 1f);
-                        // Gold is added only after the coin reaches the gold icon, then the task
-                        // is cleared.
-                        GameManager.GetInstance().savedata.AddGold(awardGold[type] + tempGold, false);
+                        // Gold is added only after the coin reaches the gold icon, and taken back
+                        // out of mini_temp_gold (isTask), then the task is cleared.
+                        GameManager.GetInstance().savedata.AddGold(awardGold[type] + tempGold, false, true);
                         isAnimation = false;
                         type = (int)TaskType.Max;
                         PlayerPrefs.SetInt("mini_task_type", (int)TaskType.Max);
