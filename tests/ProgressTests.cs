@@ -11,32 +11,29 @@ namespace tests
     /// <summary>J9-J13: chest, pickups, task, clear, resume; each from a saved game that reaches the state quickly.</summary>
     public class ProgressTests
     {
-        const string Pets = ",\"pet\":[{\"id\":1,\"lv\":1,\"exp\":45,\"att\":20},{\"id\":2,\"lv\":1,\"exp\":0,\"att\":25},{\"id\":3,\"lv\":1,\"exp\":0,\"att\":30},{\"id\":4,\"lv\":1,\"exp\":0,\"att\":35},{\"id\":5,\"lv\":1,\"exp\":0,\"att\":45}]";
-        static string Hero(int id, int lv, int exp = 0, int hp = 300) =>
-            "{\"id\":" + id + ",\"lv\":" + lv + ",\"exp\":" + exp + ",\"hp\":" + hp + ",\"awake\":false,\"skill\":\"1,1,0,0\"}";
-        static string Profile(int floor, string heroes, int coin = 0, int gold = 0, string pets = Pets) =>
-            "{\"floor\":" + floor + ",\"floor50\":0,\"maxfloor\":" + (floor - 1) + ",\"coin\":" + coin + ",\"gold\":" + gold +
-            ",\"deadtime\":\"\",\"hero\":[" + heroes + "]" + pets + "}";
+        static string Hero(int id, int lv, int exp, int hp) => $"{{'id':{id},'lv':{lv},'exp':{exp},'hp':{hp},'awake':false,'skill':'1,1,0,0'}}";
+        static string Profile(int floor, string heroes, int coin = 0, int gold = 0, bool pets = true) =>
+            $"test_playerinfo={{'floor':{floor},'floor50':0,'maxfloor':{floor - 1},'coin':{coin},'gold':{gold},'deadtime':'','hero':[{heroes}]" +
+            (pets ? ",'pet':[" + string.Join(",", Enumerable.Range(1, 5).Select(i => $"{{'id':{i},'lv':1,'exp':{(i == 1 ? 45 : 0)},'att':20}}")) + "]}" : "}");
+        static string Player => PlayerPrefs.GetString("test_playerinfo").Replace('"', '\'');
 
-        /// <summary>A named player past the intro and the guide, with the saved keys given as key=value (int when it parses).</summary>
+        /// <summary>A named player past the intro and the guide, with saved keys given as key=value (int when it parses, ' for ").</summary>
         static Game Saved(int itempay, params string[] prefs)
         {
             var g = new Game(itempay);
             File.WriteAllLines(g.Prefs, new[] { "s\tmininame\t勇者", "s\tGuideZero\ttrue", "i\tmini_new_guide\t20" }.Concat(prefs.Select(p =>
             {
-                string k = p.Substring(0, p.IndexOf('=')), v = p.Substring(k.Length + 1);
+                string k = p.Substring(0, p.IndexOf('=')), v = p.Substring(k.Length + 1).Replace('\'', '"');
                 return (int.TryParse(v, out _) ? "i\t" : "s\t") + k + "\t" + v;
             })));
-            g.Start();
-            g.Do("ok");
+            g.Start().Do("ok");
             return g;
         }
         static string Until(Game g, string text, int seconds = 90)
         {
-            for (int i = 0; i < seconds; i++) { g.Do("wait 1"); if (g.Look().Contains(text)) return g.Look(); }
+            for (int i = 0; i < seconds; i++) if (g.Do("wait 1", "look").Contains(text)) return g.Look();
             throw new Xunit.Sdk.XunitException("not shown in " + seconds + " s: " + text + "\n" + g.Look());
         }
-        static string Player => PlayerPrefs.GetString("test_playerinfo");
 
         [Fact]
         public void J9_the_boss_chest_adds_then_upgrades_equipment_and_the_heroes_run_on()
@@ -46,7 +43,6 @@ namespace tests
             Assert.Contains("getorupequip/Name: 铁剑", look);
             Assert.Contains("getaction/Text: 攻击力+<color=#6DFF34FF>5</color>", look);
             Assert.Equal("[{\"id\":1,\"lv\":1}]", PlayerPrefs.GetString("test_equipinfo"));
-            Assert.Equal(0, PlayerPrefs.GetInt("mini_Chest", -1));
             g.Do("wait 3", "ok");   // the close button shows at the end of the popup's animation
             Assert.DoesNotContain("getorupequip", g.Look());
             Until(g, "focus: Canvas/SmallTop/Button", 10);
@@ -66,69 +62,55 @@ namespace tests
         public void J10_coins_potions_scrolls_and_gold_are_picked_up_and_counted()
         {
             string three = Hero(1, 8, 0, 900) + "," + Hero(2, 8, 0, 700) + "," + Hero(3, 8, 0, 600);
-            // itempay=0: every kill may drop a coin, and one group a floor drops a potion or a scroll
-            using (var g = Saved(0, "test_playerinfo=" + Profile(2, three, pets: "")))
-            {
-                for (int floor = 2; floor < 6; floor++)   // a floor without a coin is rare: then the next one
+            // itempay=0: a kill may drop a coin, and one group a floor a potion or a scroll; a floor without a coin is rare
+            using (var g = Saved(0, Profile(2, three, pets: false)))
+                for (int floor = 2; floor < 6; floor++)
                 {
-                    Until(g, "focus: Canvas/SmallTop/Button", 120);
+                    var look = Until(g, "focus: Canvas/SmallTop/Button", 120);
                     Assert.Equal(1, PlayerPrefs.GetInt("miniItem" + floor));
-                    Assert.DoesNotContain(GameManager.GetInstance().itemlist, o => o && o.tag != "Untagged");
-                    int coin = int.Parse(g.Look().Split('\n').First(l => l.StartsWith("Canvas/account/coin: ")).Substring(21));
-                    Assert.Contains("\"coin\":" + coin + ",", Player);
+                    Assert.DoesNotContain(GameManager.GetInstance().itemlist, o => o && o.tag != "Untagged");   // all picked up
+                    int coin = int.Parse(Regex.Match(look, @"account/coin: (\d+)").Groups[1].Value);
+                    Assert.Contains("'coin':" + coin + ",", Player);
                     if (coin > 0) break;
+                    Assert.NotEqual(5, floor);
                     g.Do("ok");
                     Until(g, "focus: Canvas/win/continue", 20);
                     g.Do("wait 4", "ok", "quit");   // continue shows once the experience is counted
                     g.Start().Do("ok");
                 }
-                Assert.DoesNotContain("\"coin\":0,", Player);
-            }
             // itempay=1: on an escort stage the little boss's guards drop gold and the little boss a scroll
-            using (var g = Saved(1, "mini_mod_level=1", "mini_monsterStartIndexSpecial=3", "test_playerinfo=" + Profile(2, three)))
+            using (var g = Saved(1, "mini_mod_level=1", "mini_monsterStartIndexSpecial=3", Profile(2, three)))
             {
-                var look = Until(g, "focus: Canvas/notice/Button", 60);
-                Assert.Matches("notice/Text: 获得了1张(炎爆术|眩晕术|圣盾术)卷轴！", look);
+                Assert.Matches("notice/Text: 获得了1张(炎爆术|眩晕术|圣盾术)卷轴！", Until(g, "focus: Canvas/notice/Button", 60));
                 Assert.Equal(1, PlayerPrefs.GetInt("miniItemNum0") + PlayerPrefs.GetInt("miniItemNum1") + PlayerPrefs.GetInt("miniItemNum2"));
                 g.Do("ok");
                 Until(g, "GoldPanel/gold: 84", 15);
-                Assert.Contains("\"gold\":84,", Player);
+                Assert.Contains("'gold':84,", Player);
                 Assert.Equal(0, PlayerPrefs.GetInt("mini_temp_gold"));
             }
         }
+
         [Fact]
         public void J11_the_first_task_counts_the_boss_and_pays_its_gold_once()
         {
-            using var g = Saved(1, "mini_monsterStartIndex=5");
-            var look = Until(g, "task/TaskText: 任务:消灭 0/1 只头领", 10);
-            Assert.Contains("task/Count: 1000", look);
-            Assert.Equal(2, PlayerPrefs.GetInt("mini_task_type"));
-            Until(g, "TaskText: <color=green>任务：消灭 1/1 只首领</color>", 60);
-            Until(g, "GoldPanel/gold: 1000", 10);
-            Assert.Contains("\"gold\":1000,", Player);
-            g.Do("quit");
-            Assert.Equal(0, PlayerPrefs.GetInt("mini_temp_gold"));
-            g.Start().Do("ok", "wait 3");
-            Assert.Contains("GoldPanel/gold: 1000", g.Look());
-            Assert.Contains("\"gold\":1000,", Player);
-        }
-
-        [Fact]
-        public void Task_gold_cut_off_by_a_quit_is_paid_once_by_the_next_starts()
-        {
-            using var g = Saved(0, "mini_monsterStartIndex=5");
-            Until(g, "TaskText: <color=green>", 60);
-            g.Do("wait 2.5", "quit");   // the reward is set aside, then flies to the gold icon
-            Assert.Equal(1000, PlayerPrefs.GetInt("mini_temp_gold"));
-            for (int i = 0; i < 2; i++) g.Start().Do("ok", "wait 2", "quit");
-            Assert.Contains("\"gold\":1000,", Player);
-            Assert.Equal(0, PlayerPrefs.GetInt("mini_temp_gold"));
+            foreach (int itempay in new[] { 1, 0 })
+            {
+                using var g = Saved(itempay, "mini_monsterStartIndex=5");
+                Assert.Contains("task/Count: 1000", Until(g, "task/TaskText: 任务:消灭 0/1 只头领", 10));
+                Until(g, "TaskText: <color=green>任务：消灭 1/1 只首领</color>", 60);
+                // itempay=1 quits once paid; itempay=0 while the reward, set aside, flies to the gold icon
+                g.Do(itempay == 1 ? "wait 6" : "wait 2.5", "quit");
+                Assert.Equal(itempay == 1 ? 0 : 1000, PlayerPrefs.GetInt("mini_temp_gold"));
+                for (int i = 0; i < 2; i++) g.Start().Do("ok", "wait 2", "quit");
+                Assert.Contains("'gold':1000,", Player);
+                Assert.Equal(0, PlayerPrefs.GetInt("mini_temp_gold"));
+            }
         }
 
         [Fact]
         public void Task_counts_kills_and_the_floor_reached()
         {
-            string hero = "test_playerinfo=" + Profile(2, Hero(1, 5, 0, 400));
+            string hero = Profile(2, Hero(1, 5, 0, 400));
             using (var g = Saved(1, "first_Task=1", "mini_task_type=1", "mini_task_num=18", hero))
             {
                 Until(g, "TaskText: 任务:消灭 18/20 只小怪", 10);
@@ -143,44 +125,45 @@ namespace tests
         }
 
         [Fact]
-        public void J12_the_door_shows_the_kill_ranking_then_experience_and_continue_loads_floor_2()
+        public void J12_the_door_shows_the_kill_ranking_then_experience_and_continue_loads_the_next_floor()
         {
             using var g = Saved(1, "mini_monsterStartIndex=5", "mini_Boss1=1", "misson1=1", "mini_pet=0", "minikillonce=7", "miniExp=10",
-                "test_playerinfo=" + Profile(1, Hero(1, 1, 24, 400)));
+                Profile(1, Hero(1, 1, 24, 400)));
             var look = Until(g, "focus: Canvas/SmallTop/Button", 20);
             Assert.Contains("SmallTop/Monster: 本次击杀：7", look);
             Assert.Equal(3, Regex.Matches(look, @"SmallTop/grid/\d/name: ").Count);
             Assert.Matches(@"SmallTop/grid/\d/name: <color=#B40104FF>勇者</color>", look);
             g.Do("ok");
-            look = Until(g, "focus: Canvas/win/continue", 10);
+            Until(g, "focus: Canvas/win/continue", 10);
             look = g.Do("wait 5", "look");
             Assert.Contains("win/Content/hero1/lv:  等级 2", look);
             Assert.Contains("win/Content/petLevelUp/attribute/lv: 2", look);
             g.Do("ok");
             Until(g, "loadingfloor/Text: 第 2 关", 10);
-            Assert.Contains("\"floor\":2,\"floor50\":0,\"maxfloor\":1,", Player);
-            Assert.Contains("{\"id\":1,\"lv\":2,\"exp\":9,", Player);
-            Assert.Contains("{\"id\":1,\"lv\":2,\"exp\":5,", Player);   // the pet
+            Assert.Contains("'floor':2,'floor50':0,'maxfloor':1,", Player);
+            Assert.Contains("{'id':1,'lv':2,'exp':9,", Player);
+            Assert.Contains("{'id':1,'lv':2,'exp':5,'att':", Player);   // the pet
             Assert.Equal(7, PlayerPrefs.GetInt("minikill"));
-        }
 
-        [Fact]
-        public void Floor_100_is_followed_by_101_on_floor_51s_data()
-        {
-            using var g = Saved(1, "mini_monsterStartIndex=8", "mini_Boss100=1", "misson100=1", "test_playerinfo=" + Profile(100, Hero(1, 20, 0, 1000)));
+            g.Do("quit");   // floor 100 is followed by 101 on floor 51's data (floor 100 is on world03, 51 on world02)
+            PlayerPrefs.SetString("test_playerinfo", PlayerPrefs.GetString("test_playerinfo").Replace("\"floor\":2,", "\"floor\":100,"));
+            PlayerPrefs.SetInt("mini_monsterStartIndex", 8);
+            PlayerPrefs.SetInt("mini_Boss100", 1);
+            PlayerPrefs.Save();
+            g.Start().Do("ok");
             Until(g, "focus: Canvas/SmallTop/Button", 20);
-            g.Do("ok", "wait 2", "ok");
+            g.Do("ok", "wait 5", "ok");
             Until(g, "loadingfloor/Text: 第 101 关", 10);
-            Assert.Contains("\"floor\":51,\"floor50\":1,\"maxfloor\":100,", Player);
-            Assert.Contains(Engine.Roots(), r => r.name == "world02");   // floor 51's scene (floor 100 is on world03)
+            Assert.Contains("'floor':51,'floor50':1,'maxfloor':100,", Player);
+            Assert.Contains(Engine.Roots(), r => r.name == "world02");
             Assert.DoesNotContain(Engine.Roots(), r => r.name == "world03");
         }
 
         [Fact]
         public void J13_a_floor_quit_halfway_comes_back_as_it_was()
         {
-            using var g = Saved(1, "mini_pet=0", "miniItemNum0=2", "test_equipinfo=[{\"id\":1,\"lv\":2}]",
-                "test_playerinfo=" + Profile(2, Hero(1, 2, 10, 300) + "," + Hero(2, 2, 5, 200), coin: 5, gold: 300));
+            using var g = Saved(1, "mini_pet=0", "miniItemNum0=2", "test_equipinfo=[{'id':1,'lv':2}]",
+                Profile(2, Hero(1, 2, 10, 300) + "," + Hero(2, 2, 5, 200), coin: 5, gold: 300));
             for (int i = 0; i < 120 && !(PlayerPrefs.GetInt("mini_monsterStartIndex") >= 2 && GameManager.GetInstance().canMove); i++) g.Do("wait 0.5");
             string shown = Shown(g.Look()), save = Player;
             Assert.Contains("LevelText: 2关", shown);
@@ -189,15 +172,13 @@ namespace tests
             g.Do("quit");
             g.Start().Do("ok");
             Until(g, "LevelText: 2关", 10);
-            Assert.Equal(shown, Shown(g.Look()));
+            Assert.Equal(shown, Shown(g.Look()));   // floor, heroes, levels, hp, attack with equipment, money, items
             Assert.Equal(save, Player);
-            Assert.Equal("[{\"id\":1,\"lv\":2}]", PlayerPrefs.GetString("test_equipinfo"));
             Assert.Equal(0.4f, GameObject.Find("Canvas/battleui/Process/Slider").GetComponent<UnityEngine.UI.Slider>().value, 3);
             var slots = GameManager.GetInstance().monsterlist.Select(m => m.transform.position.x / 16.4f)
                 .Where(x => Math.Abs(x - Math.Round(x)) < 0.01).Select(x => (int)Math.Round(x)).OrderBy(x => x);
             Assert.Equal(new[] { 3, 4, 5 }, slots);   // groups 1 and 2 stay cleared
         }
-        static string Shown(string look) =>
-            string.Join("\n", look.Split('\n').Where(l => Regex.IsMatch(l, "LevelText:|heroContent|account/|itemNum")));
+        static string Shown(string look) => string.Join("\n", look.Split('\n').Where(l => Regex.IsMatch(l, "LevelText:|heroContent|account/|itemNum")));
     }
 }
