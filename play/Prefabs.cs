@@ -20,7 +20,8 @@ namespace play
             Engine.RegisterPrefab("mini/bomb", g => Pickup(g, "Bomb", true));
             Engine.RegisterPrefab("mini/freezeBomb", g => Pickup(g, "FreezeBomb", true));
             Engine.RegisterPrefab("mini/protect", g => Pickup(g, "Protect", true));
-            Engine.RegisterPrefab("mini/talk", g => { g.tag = "talk"; Sphere(g, 0.5f); });
+            // a talk marker is a thin wall across the path (the villager's marker stands at z 2, beside the heroes' lane)
+            Engine.RegisterPrefab("mini/talk", g => { g.tag = "talk"; g.AddComponent<BoxCollider>().size = new Vector3(0.2f, 4f, 6f); });
             Engine.RegisterPrefab("mini/Money", g => { g.AddComponent<Text>(); g.AddComponent<MoneyText>(); });
             Engine.RegisterPrefab("mini/ui/hp", g => { g.AddComponent<Slider>(); g.AddComponent<hpslider>(); });
             // floating numbers and banners go away after a while

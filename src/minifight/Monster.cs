@@ -137,7 +137,7 @@ namespace minifight
                 {
                     animator.SetBool("Run", true);
                     transform.LookAt(this.transform.position - new Vector3(1, 0, 0));
-                    this.transform.Translate(speed * Vector3.left * Time.deltaTime);
+                    this.transform.Translate(speed * Vector3.left * Time.deltaTime, Space.World);
                 }
                 else
                 {

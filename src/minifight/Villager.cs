@@ -30,7 +30,7 @@ namespace minifight
             animator.SetBool("Run", true);
             while (transform.position.z > -0.2)
             {
-                transform.Translate(Vector3.back * speed * Time.deltaTime);
+                transform.Translate(Vector3.back * speed * Time.deltaTime, Space.World);
                 transform.LookAt(transform.position + new Vector3(1, 0, 0));
 
                 // Moves by deltaTime but waits on FixedUpdate, so the step size depends on both
@@ -40,7 +40,7 @@ namespace minifight
 
             while (transform.position.z < -0.2)
             {
-                transform.Translate(Vector3.forward * speed * Time.deltaTime);
+                transform.Translate(Vector3.forward * speed * Time.deltaTime, Space.World);
                 transform.LookAt(transform.position + new Vector3(1, 0, 0));
 
                 yield return new WaitForFixedUpdate();
@@ -49,7 +49,7 @@ namespace minifight
 
             while (true)
             {
-                transform.Translate(Vector3.right * speed * Time.deltaTime);
+                transform.Translate(Vector3.right * speed * Time.deltaTime, Space.World);
                 transform.LookAt(transform.position + new Vector3(1, 0, 0));
 
                 yield return new WaitForFixedUpdate();
@@ -80,7 +80,7 @@ namespace minifight
                 {
                     animator.SetBool("Victory", false);
                     animator.SetBool("Run", true);
-                    transform.Translate(Vector3.right * speed * Time.deltaTime);
+                    transform.Translate(Vector3.right * speed * Time.deltaTime, Space.World);
 
                 }
                 else

@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components the scripts use: Camera, Canvas, Animator (placeholder clips with animation
-// events), AudioSource (silent), Rigidbody (gravity and impulses), colliders (a plain distance test), ParticleSystem, Animation.
+// events), AudioSource (silent), Rigidbody (gravity and impulses), colliders (distance and box overlap tests), ParticleSystem, Animation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -125,8 +125,17 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger = true;
         internal abstract float Radius { get; }
+        internal static bool Overlap(Collider a, Collider b)
+        {
+            if (b is BoxCollider) (a, b) = (b, a);
+            Vector3 d = b.transform.position - a.transform.position;
+            if (!(a is BoxCollider box)) return d.magnitude <= a.Radius + b.Radius;
+            Vector3 h = box.size / 2, o = b is BoxCollider ob ? ob.size / 2 : new Vector3(b.Radius, b.Radius, b.Radius);
+            return Math.Abs(d.x) <= h.x + o.x && Math.Abs(d.y) <= h.y + o.y && Math.Abs(d.z) <= h.z + o.z;
+        }
     }
-    /// <summary>Overlap is a plain distance test between centres against the sum of the radii.</summary>
+    /// <summary>Overlap is a plain distance test between centres against the sum of the radii; a box (axis-aligned, unrotated)
+    /// overlaps what comes within its half size plus the other's radius on every axis.</summary>
     public class SphereCollider : Collider { public float radius = 0.5f; internal override float Radius => radius; }
     public class BoxCollider : Collider { public Vector3 size = Vector3.one; internal override float Radius => Math.Max(size.x, size.y) / 2; }
     public class Collider2D : Component { }

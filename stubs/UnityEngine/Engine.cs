@@ -270,7 +270,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (a.gameObject == b.gameObject) continue;
-                    if (Vector3.Distance(a.transform.position, b.transform.position) > a.Radius + b.Radius) continue;
+                    if (!Collider.Overlap(a, b)) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
                     foreach (var mb in a.gameObject.components.OfType<MonoBehaviour>().ToList()) if (a.enabled && b.enabled && mb.enabledField) Send(mb, "OnTriggerEnter", b);
