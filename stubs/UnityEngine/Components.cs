@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         public int cullingMask = -1;
         public Color backgroundColor;
-        public float fieldOfView = 60, orthographicSize = 5;
-        public bool orthographic;
         public static Camera main
         {
             get

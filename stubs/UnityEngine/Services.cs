@@ -18,8 +18,6 @@ namespace UnityEngine
         public static float fixedDeltaTime => Engine.FrameTime;
         public static float unscaledDeltaTime => Engine.FrameTime;
         public static float realtimeSinceStartup => realtime;
-        public static float unscaledTime => realtime;
-        public static float timeSinceLevelLoad => time;
         internal static void Reset() { timeScale = 1; time = 0; realtime = 0; frameCount = 0; }
         internal static void BeginFrame() { frameCount++; realtime += Engine.FrameTime; time += Engine.FrameTime * timeScale; }
     }
@@ -39,8 +37,6 @@ namespace UnityEngine
         /// <summary>One queued key a frame, so two presses never land in the same frame.</summary>
         internal static void BeginFrame() { down.Clear(); if (pending.Count > 0) { down.Add(pending[0]); pending.RemoveAt(0); } }
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKey(KeyCode k) => down.Contains(k);
-        public static bool anyKeyDown => down.Count > 0;
     }
 
     /// <summary>Kept in one file: read at start, written on Save() and at quit.</summary>
@@ -111,7 +107,6 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string persistentDataPath => AppContext.BaseDirectory;
         public static void Quit() { PlayerPrefs.Save(); Engine.Quit = true; }
     }
     public static class SleepTimeout { public const int NeverSleep = -1; }
@@ -154,7 +149,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static void LoadScene(string name) => Engine.LoadScene(name);
-        public static void LoadScene(string name, LoadSceneMode mode) { if (mode == LoadSceneMode.Single) Engine.LoadScene(name); else Engine.BuildScene(name, true); }
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => new AsyncOperation(name);
         public static void UnloadScene(string name) => Engine.UnloadScene(name);
     }

@@ -34,7 +34,6 @@ namespace UnityEngine
             if (!gameObject.asset && was != now) { if (now) Engine.Activate(gameObject); else Engine.Deactivate(gameObject); }
         }
         public void SetAsLastSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Insert(0, this); } }
 
         /// <summary>Finds a child by name or path ("a/b"), inactive ones too; where the scene would have held it, a blank placeholder is made there.</summary>
         public Transform FindChild(string path) => Engine.FindChild(this, path, true);
