@@ -146,7 +146,6 @@ namespace UnityEngine
                 if (value && this is MonoBehaviour mb && gameObject != null && gameObject.activeInHierarchy && mb.awoken) Engine.Send(mb, "OnEnable");
             }
         }
-        public bool isActiveAndEnabled => enabledField && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

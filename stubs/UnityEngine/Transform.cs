@@ -37,7 +37,6 @@ namespace UnityEngine
 
         /// <summary>Finds a child by name or path ("a/b"), inactive ones too; where the scene would have held it, a blank placeholder is made there.</summary>
         public Transform FindChild(string path) => Engine.FindChild(this, path, true);
-        public Transform Find(string path) => Engine.FindChild(this, path, true);
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value.Normal(); }
@@ -55,7 +54,6 @@ namespace UnityEngine
             set => localRot = parentField == null ? value.Normal() : (parentField.rotation.Inverse() * value).Normal();
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
