@@ -43,6 +43,7 @@ namespace play
             Hidden(t, "Protect");
             Place(Child(t, "head"), 0, 2, 0);
             var p = g.AddComponent<Player>();
+            p.speed = 4;   // the walkers' pace (Pet, Monster, Villager)
             p.hasProtect = true;
             p.weaponNormal = Child(t, "weaponNormal").gameObject;
             p.weaponAwake = Hidden(t, "weaponAwake");
@@ -107,9 +108,7 @@ namespace play
             }
             float[] z = { 0, -1, 1 };
             for (int i = 0; i < 3; i++) Place(Hero(new GameObject("Player" + (i + 1))).transform, i == 0 ? 0 : -1.5f, 0, z[i]);
-            // the pet keeps pace with the heroes: a hero who takes the front goes to the pet's x - 0.6 (Player.GotoFront)
             var pet = Root("petFather", typeof(Pet)).GetComponent<Pet>();
-            pet.speed = 10;
             Child(pet.transform, "Shadow");
 
             Root("GameManager", typeof(GameManager));

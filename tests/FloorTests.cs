@@ -86,10 +86,10 @@ namespace tests
             look = Until(g, l => Actor(l, "Player1").Contains(" Run"));
             Assert.Equal(0, Bar(look));
             g.Do("wait 0.5");
-            Assert.True(X(Actor(g.Look(), "Player1")) > X(Actor(look, "Player1")) + 3);
+            Assert.True(X(Actor(g.Look(), "Player1")) > X(Actor(look, "Player1")) + 1.5f);
             look = Until(g, l => Bar(l) > 0);
             Assert.Equal(1, PlayerPrefs.GetInt("mini_monsterStartIndex"));
-            Assert.True(X(Actor(look, "Player1")) > 16.4f);
+            Assert.True(X(Actor(look, "Player1")) > 15);   // at the first group
         }
 
         [Fact]
@@ -121,7 +121,7 @@ namespace tests
             var wait = GameObject.Find("Canvas/battleui/waitUse");
             g.Do("ok");
             Assert.True(wait.activeSelf);
-            string look = Until(g, l => Actor(l, "Player1").Contains(" Skill") && l.Contains("Button1/cd: "), 10);
+            string look = Until(g, l => l.Contains(" stunned") && l.Contains("Button1/cd: "), 20);   // the queued skill (a stun) is cast
             Assert.False(wait.activeSelf);
             Assert.InRange(int.Parse(After(look, "Button1/cd: ")), 1, 10);
             g.Do("right");

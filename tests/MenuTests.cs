@@ -74,7 +74,7 @@ namespace tests
             Has(g, Battle);
             // a coin as monsters drop it (at random) lies ahead of the hero: picking it up makes the 20th diamond
             var at = GameObject.Find("Player1").transform.position;
-            var coin = (GameObject)Object.Instantiate(Resources.Load("mini/coin") as GameObject, new Vector3(at.x + 2, at.y, 0), Quaternion.identity);
+            var coin = (GameObject)Object.Instantiate(Resources.Load("mini/coin") as GameObject, new Vector3(at.x + 6, at.y, 0), Quaternion.identity);
             minifight.GameManager.GetInstance().itemlist.Add(coin);
             g.Do("wait 8");
             Has(g, "heroPush/YouXia/price: 20", Focus + "heroPush/Button");

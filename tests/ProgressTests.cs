@@ -108,20 +108,27 @@ namespace tests
         }
 
         [Fact]
-        public void Task_counts_kills_and_the_floor_reached()
+        public void Task_counts_kills()
         {
-            string hero = Profile(2, Hero(1, 5, 0, 400));
-            using (var g = Saved(1, "first_Task=1", "mini_task_type=1", "mini_task_num=18", hero))
-            {
-                Until(g, "TaskText: 任务:消灭 18/20 只小怪", 10);
-                Until(g, "TaskText: <color=green>任务：消灭 20/20 只小怪</color>", 40);
-                Until(g, "GoldPanel/gold: 500", 10);
-            }
-            using (var g = Saved(1, "first_Task=1", "mini_task_type=0", "mini_task_level=2", "mini_monsterStartIndex=5", hero))
-            {
-                Until(g, "TaskText: <color=green>任务:通过第 2 关</color>", 20);
-                Until(g, "GoldPanel/gold: 800", 10);
-            }
+            using var g = Saved(1, "first_Task=1", "mini_task_type=1", "mini_task_num=18", Profile(2, Hero(1, 5, 0, 400)));
+            Until(g, "TaskText: 任务:消灭 18/20 只小怪", 10);
+            Until(g, "TaskText: <color=green>任务：消灭 20/20 只小怪</color>", 40);
+            Until(g, "GoldPanel/gold: 500", 10);
+        }
+
+        [Fact]
+        public void The_reach_a_floor_task_is_paid_on_its_floor_walked_from_the_start_and_a_new_task_follows()
+        {
+            using var g = Saved(1, "first_Task=1", "mini_task_type=0", "mini_task_level=3", Profile(3, Hero(1, 8, 0, 900)));
+            Until(g, "TaskText: <color=green>任务:通过第 3 关</color>", 60);   // the bar fills before the door
+            Until(g, "GoldPanel/gold: 800", 10);
+            Until(g, "focus: Canvas/SmallTop/Button", 20);
+            g.Do("ok");
+            Until(g, "focus: Canvas/win/continue", 10);
+            g.Do("wait 4", "ok");
+            Until(g, "loadingfloor/Text: 第 4 关", 10);
+            Until(g, "task/TaskText: 任务:", 10);
+            Assert.NotEqual((int)TaskType.Max, PlayerPrefs.GetInt("mini_task_type"));
         }
 
         [Fact]
