@@ -167,6 +167,21 @@ namespace tests
         }
 
         [Fact]
+        public void Without_itempay_a_resumed_chest_is_reached_and_the_next_floor_is_fought_group_by_group()
+        {
+            using var g = Saved(0, "mini_monsterStartIndex=6", "mini_Boss1=1", "mini_Chest=1", Profile(1, Hero(1, 8, 0, 900), pets: false));
+            Until(g, "focus: Canvas/getorupequip/Button", 20);   // the team stands in front of the chest
+            g.Do("wait 3", "ok");
+            Until(g, "focus: Canvas/SmallTop/Button", 20);
+            g.Do("ok");
+            Until(g, "focus: Canvas/win/continue", 10);
+            g.Do("wait 5", "ok");
+            Until(g, "loadingfloor/Text: 第 2 关", 10);
+            for (int i = 0; i < 60 && PlayerPrefs.GetInt("mini_monsterStartIndex") == 0; i++) g.Do("wait 0.5");
+            Assert.InRange(GameObject.Find("Player1").transform.position.x, 10, 20);   // the first group is fought where it stands
+        }
+
+        [Fact]
         public void J13_a_floor_quit_halfway_comes_back_as_it_was()
         {
             using var g = Saved(1, "mini_pet=0", "miniItemNum0=2", "test_equipinfo=[{'id':1,'lv':2}]",

@@ -782,38 +782,30 @@ public class GameManager : MonoBehaviour
 					Debug.Log ("特殊关卡 " + levelType +" 难度 ： " + levelHardType);
 				}
 			}
+			if(levelType == LevelType.Normal)
+			{
+				// Placement passes the slot count for the level type, so heroes and the pet
+				// line up with the same spacing the monsters used.
+				pet.ResetPosition(monstercount, levelType);
+				for(int i = 0;i<playerlist.Count;i++){
+					playerlist[i].ResetPosition(monstercount, levelType,false);
+				}
+			}
+			else
+			{
+				pet.ResetPosition(monstercount1 + monstercount2 + 1, levelType);
+				for(int i = 0;i<playerlist.Count;i++){
+					playerlist[i].ResetPosition(monstercount1 + monstercount2 + 1, levelType,false);
+				}
+			}
 			if(itempay)
 			{
-				if(levelType == LevelType.Normal)
-				{
-					// Placement passes the slot count for the level type, so heroes and the pet
-					// line up with the same spacing the monsters used.
-					pet.ResetPosition(monstercount, levelType);
-					for(int i = 0;i<playerlist.Count;i++){
-						playerlist[i].ResetPosition(monstercount, levelType,false);
-					}
-				}
-				else
-				{
-					pet.ResetPosition(monstercount1 + monstercount2 + 1, levelType);
-					for(int i = 0;i<playerlist.Count;i++){
-						playerlist[i].ResetPosition(monstercount1 + monstercount2 + 1, levelType,false);
-					}
-				}
 				pet.gameObject.SetActive(true);
 				// The saved pet is rebuilt on every load.
 				if(PlayerPrefs.GetInt("mini_pet", -1) != -1)
 				{
 					ChangePet(PlayerPrefs.GetInt("mini_pet", -1));
 				}
-			}
-			else
-			{
-				// Without itempay, heroes stand at the saved progress using the same 82-unit
-				// spacing. This reads floorinfo, so nextfloor must be set.
-				playerlist[0].transform.position = Vector3.zero + PlayerPrefs.GetInt("mini_monsterStartIndex", 0) * new Vector3(82f / floorinfo.GetMonsterCount(), 0, 0);
-				playerlist[1].transform.position = new Vector3(-1.5f, 0, -1) + PlayerPrefs.GetInt("mini_monsterStartIndex", 0) * new Vector3(82f / floorinfo.GetMonsterCount(), 0, 0);
-				playerlist[2].transform.position = new Vector3(-1.5f, 0, 1) + PlayerPrefs.GetInt("mini_monsterStartIndex", 0) * new Vector3(82f / floorinfo.GetMonsterCount(), 0, 0);
 			}
 			PlayerCamera.GetInstance().RefreshTarget();
 			if(PlayerPrefs.GetInt("mini_pet", -1) != -1)
