@@ -8,10 +8,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening.Core;
 
+// Only here so that `using DG.Tweening.Core.Enums;` compiles: a namespace needs a type to exist in the built library.
 namespace DG.Tweening.Core.Enums
 {
-    // Only here so that `using DG.Tweening.Core.Enums;` compiles; nothing in the game uses it.
-    public enum SafeModeLogBehaviour { None, Normal, Warning, Error }
+    static class Namespace { }
 }
 
 namespace DG.Tweening.Core

@@ -12,8 +12,6 @@ namespace GSDKUnityLib
         static readonly GSDK instance = new GSDK();
         public static GSDK Instance { get { return instance; } }
 
-        Action<string> returnCheckOrder; // kept, never called: no platform reports orders here
-
         /// <summary>Nothing to set up off the platform; safe to call more than once.</summary>
         public void Initialize(object arg = null)
         {
@@ -25,12 +23,12 @@ namespace GSDKUnityLib
         public bool IsInternalNetworkPlatform() { return false; }
         public string GetExchangeName() { return "Currency"; }
 
-        /// <summary>The price in the exchange unit (here 元) for a price in fen.</summary>
+        /// <summary>The price in the exchange unit (here "Currency") for a price in fen.</summary>
         public float GetExchangePrice(int priceFen) { return priceFen / 100f; }
 
+        /// <summary>No platform reports orders here, so the callback is never called.</summary>
         public void SetReturnCheckOrder(Action<string> callback)
         {
-            returnCheckOrder = callback;
         }
 
         /// <summary>Answers at once: the order is not paid.</summary>
@@ -85,11 +83,8 @@ namespace GSDKUnityLib.Pay.CheckOrder
     }
 }
 
+// Only here so that `using GSDKUnityLib.UserCenter;` compiles: a namespace needs a type to exist in the built library.
 namespace GSDKUnityLib.UserCenter
 {
-    /// <summary>Nothing in the game logs in; off the platform no user is logged in.</summary>
-    public static class UserCenterState
-    {
-        public static bool IsLoggedIn { get { return false; } }
-    }
+    static class Namespace { }
 }

@@ -12,7 +12,6 @@ public class SQLiteDB
 {
     SqliteConnection connection;
     string tempFile;
-    readonly List<SQLiteQuery> queries = new List<SQLiteQuery>();
 
     internal SqliteConnection Connection
     {
@@ -23,24 +22,11 @@ public class SQLiteDB
         }
     }
 
-    /// <summary>Opens the database held in the stream (read from its start, whatever its position).</summary>
+    /// <summary>Opens the database held in the stream (a MemoryStream, read whole whatever its position).</summary>
     public void OpenStream(string name, Stream stream)
     {
-        if (connection != null) throw new InvalidOperationException("SQLiteDB: database is already open");
-        byte[] bytes;
-        if (stream is MemoryStream memory)
-        {
-            bytes = memory.ToArray();
-        }
-        else
-        {
-            stream.Position = 0;
-            MemoryStream copy = new MemoryStream();
-            stream.CopyTo(copy);
-            bytes = copy.ToArray();
-        }
         tempFile = Path.Combine(Path.GetTempPath(), "sqlitedb-" + Guid.NewGuid().ToString("N") + ".db");
-        File.WriteAllBytes(tempFile, bytes);
+        File.WriteAllBytes(tempFile, ((MemoryStream)stream).ToArray());
         SqliteConnectionStringBuilder builder = new SqliteConnectionStringBuilder();
         builder.DataSource = tempFile;
         builder.Mode = SqliteOpenMode.ReadOnly;
@@ -57,11 +43,9 @@ public class SQLiteDB
         }
     }
 
-    /// <summary>Releases the open queries and closes the database. Does nothing when not open.</summary>
+    /// <summary>Closes the database (every caller releases its queries first). Does nothing when not open.</summary>
     public void Close()
     {
-        foreach (SQLiteQuery query in queries.ToArray()) query.Release();
-        queries.Clear();
         if (connection != null)
         {
             connection.Dispose();
@@ -73,14 +57,10 @@ public class SQLiteDB
             tempFile = null;
         }
     }
-
-    internal void Add(SQLiteQuery query) { queries.Add(query); }
-    internal void Remove(SQLiteQuery query) { queries.Remove(query); }
 }
 
 public class SQLiteQuery
 {
-    SQLiteDB db;
     SqliteCommand command;
     SqliteDataReader reader;
     readonly Dictionary<string, int> columns = new Dictionary<string, int>(StringComparer.Ordinal);
@@ -100,8 +80,6 @@ public class SQLiteQuery
             throw;
         }
         for (int i = 0; i < reader.FieldCount; i++) columns.TryAdd(reader.GetName(i), i);
-        this.db = db;
-        db.Add(this);
     }
 
     /// <summary>Moves to the next row; false when there are no more.</summary>
@@ -145,11 +123,6 @@ public class SQLiteQuery
         {
             command.Dispose();
             command = null;
-        }
-        if (db != null)
-        {
-            db.Remove(this);
-            db = null;
         }
     }
 

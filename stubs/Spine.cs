@@ -9,21 +9,17 @@ namespace Spine
 {
     public class TrackEntry
     {
-        public readonly int TrackIndex;
         public readonly string AnimationName;
         public readonly bool Loop;
         public readonly float EndTime;
         public float Time;
 
-        public TrackEntry(int trackIndex, string animationName, bool loop, float endTime)
+        public TrackEntry(string animationName, bool loop, float endTime)
         {
-            TrackIndex = trackIndex;
             AnimationName = animationName;
             Loop = loop;
             EndTime = endTime;
         }
-
-        public override string ToString() { return AnimationName; }
     }
 
     public class AnimationState
@@ -40,7 +36,7 @@ namespace Spine
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             while (tracks.Count <= trackIndex) tracks.Add(null);
-            TrackEntry entry = new TrackEntry(trackIndex, animationName, loop, PlaceholderClipLength);
+            TrackEntry entry = new TrackEntry(animationName, loop, PlaceholderClipLength);
             tracks[trackIndex] = entry;
             return entry;
         }
@@ -74,15 +70,13 @@ namespace Spine
     }
 }
 
+// Only here so that `using Spine.Unity;` compiles: a namespace needs a type to exist in the built library.
 namespace Spine.Unity
 {
-    public interface IAnimationStateComponent
-    {
-        Spine.AnimationState AnimationState { get; }
-    }
+    static class Namespace { }
 }
 
-public class SkeletonGraphic : MonoBehaviour, Spine.Unity.IAnimationStateComponent
+public class SkeletonGraphic : MonoBehaviour
 {
     /// <summary>Project patch: animate on unscaled time, so the animation runs while Time.timeScale is 0.</summary>
     public bool dontusetimescale;

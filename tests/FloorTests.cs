@@ -61,7 +61,7 @@ namespace tests
             Assert.Equal("[scene main]", g.Do("ok"));
             Assert.Equal("true", PlayerPrefs.GetString("GuideZero"));
 
-            PlayerPrefs.DeleteKey("GuideZero");
+            PlayerPrefs.SetString("GuideZero", "");
             PlayerPrefs.Save();
             g.Start().Do("ok");
             var lines = new System.Collections.Generic.HashSet<string>();

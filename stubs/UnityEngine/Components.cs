@@ -30,7 +30,7 @@ namespace UnityEngine
         public Camera worldCamera { get => cam ? cam : Camera.main; set => cam = value; }
     }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { UnscaledTime = 2 }
     public struct AnimatorStateInfo
     {
         internal string state;
@@ -83,13 +83,13 @@ namespace UnityEngine
         }
     }
 
-    public class Animation : Behaviour { public bool isPlaying { get; private set; } public void Play() => isPlaying = true; }
+    public class Animation : Behaviour { public void Play() { } }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop, playOnAwake;
+        public bool loop;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
@@ -98,7 +98,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float v = 1) { }
     }
 
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Force = 0, Impulse = 1 }
     public class Rigidbody : Component
     {
         public Vector3 velocity;
@@ -108,7 +108,7 @@ namespace UnityEngine
         public void AddForce(Vector3 f, ForceMode mode)
         {
             if (isKinematic) return;
-            velocity += mode == ForceMode.Impulse ? f / mass : mode == ForceMode.VelocityChange ? f : mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime : f * Time.fixedDeltaTime / mass;
+            velocity += mode == ForceMode.Impulse ? f / mass : f * Time.fixedDeltaTime / mass;
         }
         internal override void Tick(float dt)
         {
@@ -121,7 +121,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger = true;
         internal abstract float Radius { get; }
         internal static bool Overlap(Collider a, Collider b)
         {
@@ -138,5 +137,5 @@ namespace UnityEngine
     public class BoxCollider : Collider { public Vector3 size = Vector3.one; internal override float Radius => Math.Max(size.x, size.y) / 2; }
     public class Collider2D : Component { }
 
-    public class ParticleSystem : Component { public void Simulate(float t, bool withChildren, bool restart) { } public void Play() { } }
+    public class ParticleSystem : Component { public void Simulate(float t, bool withChildren, bool restart) { } }
 }

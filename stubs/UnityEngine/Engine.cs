@@ -152,7 +152,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.GetValue(o) != null || f.IsNotSerialized) continue;
-                    if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                    if (!f.IsPublic) continue;
                     System.Type ft = f.FieldType;
                     if (ft == typeof(string)) f.SetValue(o, "");
                     else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
@@ -379,7 +379,7 @@ namespace UnityEngine
             bool wasA = buildingAsset; buildingAsset = true;
             var g = new GameObject(src.name);
             buildingAsset = wasA;
-            g.asset = false; g.placeholder = src.placeholder; g.tag = src.tag; g.layer = src.layer; g.activeSelfField = src.activeSelfField;
+            g.asset = false; g.placeholder = src.placeholder; g.tag = src.tag; g.activeSelfField = src.activeSelfField;
             g.scene = ActiveScene;
             objects.Add(g);
             map[src] = g;

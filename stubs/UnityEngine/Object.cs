@@ -20,7 +20,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o is Object ob ? this == ob : (o == null && IsNull(this));
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name;
 
         public static void Destroy(Object o) => Engine.Destroy(o, false);
         public static void DestroyImmediate(Object o) => Engine.Destroy(o, true);
@@ -47,9 +46,7 @@ namespace UnityEngine
         internal bool placeholder;   // made for a scene or a prefab: GetComponent<T> gives the component the scene would have held
         internal string scene;
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -64,7 +61,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => !destroyed && activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -124,7 +120,6 @@ namespace UnityEngine
         internal GameObject gameObjectField;
         public GameObject gameObject => gameObjectField;
         public Transform transform => gameObjectField?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() where T : class => gameObject?.GetComponent<T>();
         public T GetComponentInChildren<T>() where T : class => gameObject?.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() where T : class => gameObject?.GetComponentInParent<T>();
@@ -176,5 +171,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 }

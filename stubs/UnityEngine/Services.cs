@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Return = 13, Escape = 27,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         JoystickButton0 = 330, JoystickButton1 = 331,
     }
@@ -79,7 +79,6 @@ namespace UnityEngine
         public static string GetString(string k, string d = "") => values.TryGetValue(k, out var v) && v is string s ? s : d;
         public static void SetString(string k, string v) => values[k] = v ?? "";
         public static bool HasKey(string k) => values.ContainsKey(k);
-        public static void DeleteKey(string k) => values.Remove(k);
         public static void DeleteAll() => values.Clear();
     }
 
@@ -90,7 +89,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Engine.LoadResource(path, typeof(T)) as T;
     }
 
-    public class TextAsset : Object { public string text { get; } public TextAsset(string t) { text = t; } public byte[] bytes => Encoding.UTF8.GetBytes(text); }
+    public class TextAsset : Object { public string text { get; } public TextAsset(string t) { text = t; } }
     public class AudioClip : Object { }
     public class Sprite : Object { }
 
@@ -101,7 +100,7 @@ namespace UnityEngine
         public static void LogWarning(object o) => Engine.Log("Warning: " + (o?.ToString() ?? "Null"));
     }
 
-    public enum RuntimePlatform { WindowsEditor = 7, LinuxPlayer = 13, Android = 11 }
+    public enum RuntimePlatform { WindowsEditor = 7, LinuxPlayer = 13 }
     public static class Application
     {
         public static int targetFrameRate = -1;
@@ -145,7 +144,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Additive = 1 }
     public static class SceneManager
     {
         public static void LoadScene(string name) => Engine.LoadScene(name);

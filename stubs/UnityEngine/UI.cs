@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleCenter = 4, MiddleRight = 5 }
 }
 
 namespace UnityEngine.Events
@@ -16,7 +16,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) => listeners.Add(a);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (var l in listeners.ToList()) Engine.Call(() => l()); }
     }
 }
@@ -55,7 +54,6 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public TextAnchor alignment;
-        public int fontSize = 14;
     }
     public class Image : Graphic
     {
