@@ -269,7 +269,7 @@ namespace play
             }
             var equip = Panel(canvas, "equip", "close", "wuqi", "fangju", "shipin");
             var list = Child(equip, "ListUI");
-            list.gameObject.AddComponent<ControlUITV>();
+            list.gameObject.AddComponent<ControlUITV>().fromUI = equip.GetComponent<ControlUITV>();   // the list is entered from the tabs above it
             for (int i = 1; i <= 12; i++) Btn(list, "equipIcon_" + i);
             Panel(canvas, "shoppanel", "close");   // ShopPanel fills its table with the pay packs
 

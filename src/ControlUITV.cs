@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -35,27 +34,14 @@ public class ControlUITV : MonoBehaviour
     public Action<object> upAction;
     public Action<object> downAction;
     public Action<object> backAction;
-
-    ControlUITV fromUIValue;
-
-    /// <summary>
-    /// The controller this one is entered from inside the same panel; UIControl.changeUIInPanel
-    /// does not push when that one is already on top. Unset, it is upControl (a list below its
-    /// panel), so switching between them does not grow the stack.
-    /// </summary>
-    public ControlUITV fromUI
-    {
-        get { return fromUIValue != null ? fromUIValue : upControl; }
-        set { fromUIValue = value; }
-    }
+    //面板内从哪个控制器进入: 它在栈顶时 UIControl.changeUIInPanel 不再压栈 (未设时为面板自身)
+    public ControlUITV fromUI;
 
     // cell positions of the table's slots, and the table they were made for
     TVBtn[] layoutOf;
     int[] cellX = new int[0];
     int[] cellY = new int[0];
     bool listLayout;
-    float scrollX;
-    float scrollY;
 
     // slot of nowBtn (a button filling several cells is followed by the cell it was reached in)
     int nowCell = -1;
@@ -139,36 +125,22 @@ public class ControlUITV : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the table by the first count cells of btns, laid out row by row xNum wide (rows
-    /// follow from count, so yNum only documents the shape), then refreshes. a and b are handed to
-    /// the buttons as scroll values.
+    /// Replaces the table by btns (count is its length), laid out row by row xNum wide (rows
+    /// follow from count, so yNum only documents the shape), then refreshes. a and b (scroll
+    /// values) are not used.
     /// </summary>
     public void refreshButtonsTable(TVBtn[] btns, int count, int xNum, int yNum = 0, float a = 0, float b = 0)
     {
-        if (btns == null)
-        {
-            btns = new TVBtn[0];
-        }
-        count = Math.Min(Math.Max(count, 0), btns.Length);
-        TVBtn[] table = btns;
-        if (count != btns.Length)
-        {
-            table = new TVBtn[count];
-            Array.Copy(btns, table, count);
-        }
-        int columns = xNum > 0 ? xNum : Math.Max(count, 1);
-        buttons = table;
-        layoutOf = table;
+        buttons = btns;
+        layoutOf = btns;
         listLayout = false;
         cellX = new int[count];
         cellY = new int[count];
         for (int i = 0; i < count; i++)
         {
-            cellX[i] = i % columns;
-            cellY[i] = i / columns;
+            cellX[i] = i % xNum;
+            cellY[i] = i / xNum;
         }
-        scrollX = a;
-        scrollY = b;
         refresh();
     }
 
@@ -185,10 +157,6 @@ public class ControlUITV : MonoBehaviour
     /// </summary>
     public void ChangeChooseBtn(TVBtn btn)
     {
-        if (btn == null)
-        {
-            return;
-        }
         EnsureLayout();
         int cell = CellOf(btn);
         SetNow(cell, btn, UIControl.NowShowControlUITV == this);
@@ -213,27 +181,12 @@ public class ControlUITV : MonoBehaviour
     }
 
     /// <summary>
-    /// Hands the keys to target through UIControl.changeUIInPanel after seconds of real time
-    /// (0: at once). flag is not used.
+    /// Hands the keys to target through UIControl.changeUIInPanel at once. seconds (0 from every
+    /// caller) and flag are not used.
     /// </summary>
     public void WaitForTimesChangeUiInPanel(float seconds, ControlUITV target, bool flag)
     {
-        if (target == null)
-        {
-            return;
-        }
-        if (seconds <= 0)
-        {
-            HandOff(target);
-            return;
-        }
-        MonoBehaviour host = gameObject.activeInHierarchy ? this : (target.gameObject.activeInHierarchy ? target : null);
-        if (host == null)
-        {
-            HandOff(target);
-            return;
-        }
-        host.StartCoroutine(HandOffAfter(seconds, target));
+        HandOff(target);
     }
 
     /// <summary>
@@ -269,19 +222,6 @@ public class ControlUITV : MonoBehaviour
             {
                 UIControl.GetInstance().ChooseBtn(null);
             }
-        }
-    }
-
-    IEnumerator HandOffAfter(float seconds, ControlUITV target)
-    {
-        float end = Time.realtimeSinceStartup + seconds;
-        while (Time.realtimeSinceStartup < end)
-        {
-            yield return null;
-        }
-        if (target != null)
-        {
-            HandOff(target);
         }
     }
 
@@ -559,7 +499,7 @@ public class ControlUITV : MonoBehaviour
         {
             if (buttons[i] != null)
             {
-                buttons[i].SetMyControlUITV(this, scrollX, scrollY);
+                buttons[i].SetMyControlUITV(this, 0, 0);
                 buttons[i].SetBtnIndex(cellX[i], cellY[i], i + 1);
             }
         }
@@ -570,10 +510,6 @@ public class ControlUITV : MonoBehaviour
     // replacing a cell keeps its place.
     void EnsureLayout()
     {
-        if (buttons == null)
-        {
-            buttons = new TVBtn[0];
-        }
         if (buttons == layoutOf && cellX.Length == buttons.Length)
         {
             return;

@@ -170,6 +170,8 @@ namespace tests
             Has(g, Focus + "equip/shipin");
             g.Do("back");
             Has(g, Focus + "menuDanDian/equipbtn");
+            g.Do("back");
+            Has(g, Battle);   // the list's fromUI (the tabs) kept the trips into the list off the stack
         }
     }
 }
