@@ -32,37 +32,10 @@ namespace play
         /// <summary>A fresh world with the scenes registered and the title scene loaded.</summary>
         public static void Start(string prefsFile, string resourcesDir = null)
         {
-            ResetStatics(typeof(minifight.GameManager).Assembly);
             Engine.Reset(prefsFile, resourcesDir);
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Title);
             Engine.Step();
-        }
-
-        /// <summary>A new start is a new process: the game's static fields go back to their first values (taken at the first start).</summary>
-        static System.Collections.Generic.Dictionary<System.Reflection.FieldInfo, object> firstValues;
-        static void ResetStatics(System.Reflection.Assembly game)
-        {
-            var all = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-            if (firstValues == null)
-            {
-                firstValues = game.GetTypes().Where(t => !t.IsGenericTypeDefinition).SelectMany(t => t.GetFields(all))
-                    .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
-                return;
-            }
-            foreach (var kv in firstValues) kv.Key.SetValue(null, Fresh(kv.Value, game));
-        }
-        static object Fresh(object v, System.Reflection.Assembly game)
-        {
-            if (v is System.Collections.IList list && v.GetType().IsGenericType)
-            {
-                var copy = (System.Collections.IList)Activator.CreateInstance(v.GetType());
-                foreach (var e in list) copy.Add(e);
-                return copy;
-            }
-            if (v is System.Collections.IDictionary || v != null && v.GetType().Assembly == game && !(v is Delegate))
-                return Activator.CreateInstance(v.GetType(), true);
-            return v;
         }
 
         /// <summary>Runs one command; returns what it prints.</summary>
