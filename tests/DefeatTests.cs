@@ -118,6 +118,15 @@ namespace tests
         }
 
         [Fact]
+        public void J16_without_itempay_a_villager_leads_to_the_escort_never_the_defence()
+        {
+            using var g = Saved(2, 30, 1600, 0, itempay: 0);
+            UnityEngine.Random.InitState(1);   // a draw that gave the defence before
+            string seen = Until(g, "talk/bossTalk: ", 200);
+            Assert.Contains("talk/bossTalk: 勇士们，天快黑了，能护送我回家吗？", seen);
+        }
+
+        [Fact]
         public void J17_escort_to_the_boss_and_its_box_then_back_past_the_villager()
         {
             using var g = Strong(4, "i\tmini_mod_level\t1\ni\tmini_monsterStartIndex\t3\n");

@@ -424,10 +424,11 @@ public class GameManager : MonoBehaviour
 							itemlist.Add(obj);
 							obj.tag = "specialTalk";
 							// Until npcType_first is set (LoadSpecialLevel sets it), the villager
-							// is always one that starts an escort or defence stage. After that,
-							// villager3 appears half the time.
+							// is always one that starts an escort or defence stage (without itempay,
+							// which has no defence mode, the escort). After that, villager3 appears
+							// half the time.
 							if (UnityEngine.Random.Range (0, 100) % 2 == 0 || PlayerPrefs.GetInt ("npcType_first", 0) == 0) {
-								if (UnityEngine.Random.Range (0, 100) % 2 == 0) {
+								if (!itempay || UnityEngine.Random.Range (0, 100) % 2 == 0) {
 									villager.gameObject.SetActive (true);
 									npcType = NpcType.Protect;
 								} else {

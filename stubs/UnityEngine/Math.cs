@@ -127,6 +127,7 @@ namespace UnityEngine
     public static class Random
     {
         internal static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
         /// <summary>Upper bound exclusive for ints, inclusive for floats, as Unity.</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
