@@ -130,6 +130,18 @@ namespace tests
             Assert.Contains("Canvas/heroPush/FaShi/price: ", g.Look());
         }
 
+        [Fact]
+        public void J6_hero_3s_offer_shows_again_after_hero_2s()
+        {
+            using var g = Saved(Named + Heroes(1, "1 440"));
+            g.Do("ok");
+            Until(g, l => l.Contains("focus: Canvas/battleui/skill/Button1"));
+            g.Do("right", "right", "ok", "back", "left", "ok");
+            Assert.Contains("heroPush/YouXia/price: 200", g.Look());
+            g.Do("back", "right", "ok");
+            Assert.Contains("heroPush/FaShi/price: 400", g.Look());
+        }
+
         [Theory, InlineData(1), InlineData(0)]
         public void J7_stun_shield_bomb_in_battle_then_empty_asks_to_buy_or_does_nothing(int itempay)
         {

@@ -528,6 +528,8 @@ namespace minifight
 
         private IEnumerator HeroPushIE(int heroIndex, bool delay = false, bool hardPush = true)
         {
+            // A frame passes first, so ShowHeroPush stores the handle before the end below clears it.
+            yield return null;
             if (delay)
             {
                 yield return new WaitForSeconds(3f);
