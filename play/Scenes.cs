@@ -53,6 +53,7 @@ namespace play
             Root("Main Camera", typeof(Camera));
             var canvas = new GameObject("Canvas").transform;
             canvas.gameObject.AddComponent<Canvas>();
+            canvas.gameObject.AddComponent<StartMenu>();   // script order: before the panels' ControlUITVs, so its Show(true) on a key does not unchoose the button they just chose
             Child(canvas, "choose");
             Child(canvas, "Nightmare").GetComponent<ControlUITV>();
             Child(canvas, "channel").GetComponent<Text>();
@@ -64,7 +65,6 @@ namespace play
             input.btntype = TVBtn.btnType.INPUT;
             input.GetComponent<InputField>();
             Control(name, input, Btn(name, "randButton", 1, 0), Btn(name, "Button", 0, 1));
-            canvas.gameObject.AddComponent<StartMenu>();
         }
     }
 }

@@ -50,6 +50,16 @@ namespace tests
             Assert.DoesNotContain("namePanel", g.Look());
         }
 
+        [Fact]
+        public void J2_after_a_refusal_the_name_is_typed_in_the_field_only_and_accepted()
+        {
+            using var g = new Game();
+            g.Start();
+            g.Do("ok", "type ", "down", "ok", "ok", "up", "type 勇者", "down", "type 坏");
+            Assert.Equal("[scene worldguide]", g.Do("ok"));
+            Assert.Equal("勇者", PlayerPrefs.GetString("mininame"));
+        }
+
         static string InputText(Game g) =>
             g.Look().Split('\n').First(l => l.StartsWith("Canvas/namePanel/Input: [")).Split('[', ']')[1];
     }

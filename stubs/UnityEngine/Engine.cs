@@ -54,8 +54,8 @@ namespace UnityEngine
         public static void RegisterClip(string state, float length, string eventMethod = null, object eventArg = null, float eventTime = -1)
             => clips[state] = new Clip { length = length, method = eventMethod, arg = eventArg, at = eventTime < 0 ? length / 2 : eventTime };
         public static void PressKey(KeyCode k) => Input.pending.Add(k);
-        /// <summary>Types into the input field that ActivateInputField focused last.</summary>
-        public static void Type(string text) { if (UI.InputField.focused) UI.InputField.focused.text = text; }
+        /// <summary>Types into the input field that ActivateInputField focused last, if it is enabled and active (Unity's takes no typing else).</summary>
+        public static void Type(string text) { var f = UI.InputField.focused; if (f && f.enabled && f.gameObject.activeInHierarchy) f.text = text; }
         public static IEnumerable<GameObject> Roots() => objects.Where(g => g.transform.parent == null && !g.destroyed).ToList();
         /// <summary>The component an object holds, without making one on a placeholder.</summary>
         public static T Peek<T>(GameObject g) where T : class => g.components.OfType<T>().FirstOrDefault(c => !(c as Object).destroyed);
