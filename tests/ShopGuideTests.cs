@@ -85,6 +85,18 @@ namespace tests
         }
 
         [Fact]
+        public void J27_pet_1_is_locked_until_the_guides_pet_step_on_floor_5()
+        {
+            using var g = Saved(1, 0, 0, 0);
+            Menu(g, 3);
+            g.Do("ok");
+            Sees(g, "pet01/lockButton: 5关解锁");
+            g.Do("ok");
+            Assert.Equal(0, PlayerPrefs.GetInt("mini_pet_have1"));
+            Assert.NotEqual(11, PlayerPrefs.GetInt("mini_new_guide"));
+        }
+
+        [Fact]
         public void J28_shop_lists_packs_and_buying_is_answered_unpaid()
         {
             using var g = Saved(1, 1, 0, 11);

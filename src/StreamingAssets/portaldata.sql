@@ -242,11 +242,11 @@ INSERT INTO Tips2 VALUES
 ('完成关卡任务可以获得大量金币。','任务：每关都有任务，完成后获得金币奖励。');
 
 -- Pets, PetIndex 1..5 in order (read as petInfoList[id-1]); pet 1 is free. Price in diamonds. UnlockLevel = highest
--- cleared floor needed. SkillType = Addition (Attack 1, Defense 2, Life 3, Skill 4, AttSpeed 5), SkillNum = percent.
--- Att + (lv-1)*AttPotential = attack; Exp = extra exp per level above 5.
+-- cleared floor needed (pet 1: 4, for the guide's pet step on floor 5). SkillType = Addition (Attack 1, Defense 2,
+-- Life 3, Skill 4, AttSpeed 5), SkillNum = percent. Att + (lv-1)*AttPotential = attack; Exp = extra exp per level above 5.
 CREATE TABLE Pet (PetIndex INTEGER, Att INTEGER, AttCD INTEGER, AttPotential INTEGER, Exp INTEGER, Price INTEGER, Name TEXT, UnlockLevel INTEGER, SkillNum INTEGER, SkillType INTEGER, SkillDes TEXT, Des TEXT, AttDes TEXT);
 INSERT INTO Pet VALUES
-(1,20,2,4,100,0,'火焰龙宝宝',0,5,1,'全体英雄攻击力提升5%','来自火山的小龙，最喜欢和英雄们一起冒险。','喷吐火球攻击敌人'),
+(1,20,2,4,100,0,'火焰龙宝宝',4,5,1,'全体英雄攻击力提升5%','来自火山的小龙，最喜欢和英雄们一起冒险。','喷吐火球攻击敌人'),
 (2,25,2,5,120,200,'冰晶狐',9,5,2,'全体英雄防御力提升5%','生活在雪山上的灵狐，浑身散发着寒气。','召唤冰锥攻击敌人'),
 (3,30,3,6,140,300,'森林树灵',19,10,3,'全体英雄生命值提升10%','古老森林孕育的精灵，拥有旺盛的生命力。','用藤蔓抽打敌人'),
 (4,35,2,7,160,400,'雷霆鹰',29,10,5,'全体英雄攻击速度提升10%','翱翔于雷云之间的神鹰，速度无人能及。','召唤闪电攻击敌人'),
