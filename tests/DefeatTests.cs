@@ -67,6 +67,16 @@ namespace tests
         }
 
         [Fact]
+        public void J14_a_revived_team_stands_where_it_fell()
+        {
+            using var g = Weak(60, "i\tmini_monsterStartIndex\t2\n");
+            Until(g, "relivepanel/Title: 立即复活", 40);
+            float fell = At("Player1").x;
+            g.Do("ok");
+            Assert.InRange(At("Player1").x, fell - 1, fell + 1);
+        }
+
+        [Fact]
         public void J15_exit_rests_with_a_countdown_then_a_paid_or_free_revive()
         {
             using var g = Weak(60, "i\tmini_monsterStartIndex\t1\n");

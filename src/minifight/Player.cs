@@ -200,9 +200,9 @@ namespace minifight
             // Stopping coroutines ends any door walk, knockback or front walk before the hero is
             // placed again.
             StopAllCoroutines();
-            if (levelType == LevelType.Protect&&isRelieve)
+            if (isRelieve)
             {
-                // In a Protect relief the party is placed relative to the pet: hero 1 at 0.6 units
+                // A revived party is placed relative to the pet, where it fell: hero 1 at 0.6 units
                 // behind it, with z from the pet choice, and heroes 2 and 3 at 2.1 units behind,
                 // on either side.
                 float offsetx = GameManager.GetInstance().pet.transform.position.x;
