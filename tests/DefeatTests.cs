@@ -151,6 +151,15 @@ namespace tests
         }
 
         [Fact]
+        public void J17_a_stage_boss_leaves_the_floors_own_boss_talk_and_chest()
+        {
+            using var g = Strong(5, "i\tmini_mod_level\t1\ni\tmini_monsterStartIndexSpecial\t6\ni\tmini_monsterStartIndex\t5\n");
+            Until(g, "loadingfloor/Text: 第 5 关", 100);
+            Assert.Equal(0, PlayerPrefs.GetInt("mini_Boss5"));
+            Until(g, "talk/bossTalk: 站住！这片森林是我的领地！", 40);
+        }
+
+        [Fact]
         public void J18_defence_holds_the_line_until_the_boss_box_and_the_clear()
         {
             using var g = Strong(4, "i\tmini_mod_level\t2\n");

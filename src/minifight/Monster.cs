@@ -603,12 +603,12 @@ namespace minifight
             GetComponent<Collider>().enabled = false;
             if (info.boss == 2)
             {
-                // 首次击杀
-                PlayerPrefs.SetInt("mini_Boss" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), 1);
                 int floor = GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50;
 
                 if (GameManager.GetInstance().levelType == LevelType.Normal)
                 {
+                    // 首次击杀
+                    PlayerPrefs.SetInt("mini_Boss" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), 1);
                     //创建宝箱
                     GameObject boxitem = Resources.Load("mini/box") as GameObject;
                     GameObject boxobj = (GameObject)Instantiate(boxitem, transform);
