@@ -151,7 +151,7 @@ namespace tests
         }
 
         [Fact]
-        public void J17_a_stage_boss_leaves_the_floors_own_boss_talk_and_chest()
+        public void J17_a_stage_boss_leaves_the_floors_own_boss_and_its_talk()
         {
             using var g = Strong(5, "i\tmini_mod_level\t1\ni\tmini_monsterStartIndexSpecial\t6\ni\tmini_monsterStartIndex\t5\n");
             Until(g, "loadingfloor/Text: 第 5 关", 100);

@@ -201,6 +201,15 @@ namespace tests
                 .Where(x => Math.Abs(x - Math.Round(x)) < 0.01).Select(x => (int)Math.Round(x)).OrderBy(x => x);
             Assert.Equal(new[] { 3, 4, 5 }, slots);   // groups 1 and 2 stay cleared
         }
+        [Fact]
+        public void Without_itempay_a_restart_gives_back_exactly_the_scrolls_held()
+        {
+            using var g = Saved(0, "mini_Item0=0", "mini_Item1=2", Profile(2, Hero(1, 8, 0, 900), pets: false));
+            g.Do("quit");
+            g.Start().Do("ok", "quit");
+            g.Start().Do("ok", "quit");
+            Assert.Equal((2, 0, 0), (PlayerPrefs.GetInt("mini_Item0"), PlayerPrefs.GetInt("mini_Item1"), PlayerPrefs.GetInt("mini_Item2")));
+        }
         static string Shown(string look) => string.Join("\n", look.Split('\n').Where(l => Regex.IsMatch(l, "LevelText:|heroContent|account/|itemNum")));
     }
 }

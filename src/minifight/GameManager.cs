@@ -164,13 +164,14 @@ public class GameManager : MonoBehaviour
 			LoadRest();
 		}
 		// Without itempay, items held in the three saved slots are handed back at start. A stored
-		// 0 means the slot is empty.
+		// 0 means the slot is empty; EatItem saves each again in the first free slot.
 		if (!itempay) {
 			for(int i = 0; i < 3; i++)
 			{
 				ItemType itemType = (ItemType)Enum.ToObject(typeof(ItemType), PlayerPrefs.GetInt("mini_Item" + i, 0));
 				if((int)itemType != 0)
 				{
+					PlayerPrefs.SetInt("mini_Item" + i, 0);
 					savedata.EatItem(itemType);
 				}
 			}
