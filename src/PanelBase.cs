@@ -12,5 +12,8 @@ public class PanelBase
         transform.gameObject.SetActive(b);
     }
 
-    public void Show() { Show(true); }
+    public void Show()
+    {
+        Show(true);
+    }
 }

@@ -110,7 +110,10 @@ public class GameManager : MonoBehaviour
 			// so none of the guide branches in LoadLevel can match.
 			GuideIndex=PlayerPrefs.GetInt("mini_new_guide",0);
 		}
-		else GSDKpay.GetInstance ().Init ();   // the awakening prompt (BuyNoticePanel) reads its product list in every build
+		else
+		{
+			GSDKpay.GetInstance ().Init ();
+		}
 		smallTop = GameObject.Find("Canvas").transform.FindChild("SmallTop").gameObject;
 		smallTop.GetComponentInChildren<Button>().onClick.AddListener(GotoWinPanel);
 		Transform grid = smallTop.transform.FindChild ("grid");
@@ -177,7 +180,7 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		// Gold held in mini_temp_gold is credited at start whenever it is above zero, and taken
-		// out of it (isTask) in both builds, so it is credited once.
+		// out of it (isTask).
 		if (PlayerPrefs.GetInt ("mini_temp_gold") > 0) {
 			savedata.AddGold(PlayerPrefs.GetInt ("mini_temp_gold"),true,true,false);
 		}

@@ -314,7 +314,7 @@ namespace minifight
                     PlayerPrefs.SetInt("mini_task_num", PlayerPrefs.GetInt("mini_task_num", 0) + 1);
                 }
                 // Count tasks finish when the count reaches the target; the level task finishes
-                // only on normal floors on the exact target floor.
+                // only on a normal floor that is the target floor.
                 if ((PlayerPrefs.GetInt("mini_task_num", 0) >= awardNum[type] && taskType != TaskType.Level) ||
                     (GameManager.GetInstance().levelType == LevelType.Normal && taskType == TaskType.Level && PlayerPrefs.GetInt("mini_task_level", 0) == GameManager.GetInstance().savedata.floor50 * 50 + GameManager.GetInstance().savedata.floor))
                 {

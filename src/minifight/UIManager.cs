@@ -628,13 +628,15 @@ namespace minifight
         void OpenGiftCode()
         {
             // Panels opened from the menu are initialised lazily on first use. A null transform
-            // means not yet initialised; the closed gift panel's Init only shows 暂未开放 and sets
-            // none, so the panel stays closed.
+            // means not yet initialised.
             if (GiftCodePanel.GetInstance().transform == null)
             {
                 GiftCodePanel.GetInstance().Init(transform.FindChild("GiftCodePanel"));
             }
-            else GiftCodePanel.GetInstance().Show();
+            else
+            {
+                GiftCodePanel.GetInstance().Show();
+            }
         }
 
         //打开商店
