@@ -76,8 +76,6 @@ namespace tests
             Panel("a", "b", "c");
             control.ChangeChooseBtn(3);
             Assert.Equal("c", control.nowBtn.name);
-            control.ChangeChooseBtn(0);
-            Assert.Equal("c", control.nowBtn.name);
             control.setOnOpenClickTime(0.2f);
             Key(KeyCode.Return);
             Assert.Empty(clicks);

@@ -73,10 +73,10 @@ namespace tests
             Assert.Contains("Canvas/TalkObj1/Text: 可恶的魔兽，看我不一巴掌抡晕你们！", lines);
         }
 
-        [Theory, InlineData(1), InlineData(0)]
-        public void J4_floor_1_monsters_in_slots_heroes_run_bar_follows(int itempay)
+        [Fact]
+        public void J4_J5_floor_1_monsters_in_slots_heroes_run_trade_blows_with_monsters_and_pet_kills_count_bar_follows()
         {
-            using var g = Saved(Named, itempay);
+            using var g = Saved(Named + I("mini_pet", 0));
             Assert.Equal("[scene main]", g.Do("ok"));
             string look = Until(g, l => l.Contains("Canvas/loadingfloor/Text: 第 1 关"));
             Assert.Contains("LevelText: 1关", look);
@@ -87,26 +87,18 @@ namespace tests
             Assert.Equal(0, Bar(look));
             g.Do("wait 0.5");
             Assert.True(X(Actor(g.Look(), "Player1")) > X(Actor(look, "Player1")) + 1.5f);
-            look = Until(g, l => Bar(l) > 0);
-            Assert.Equal(1, PlayerPrefs.GetInt("mini_monsterStartIndex"));
-            Assert.True(X(Actor(look, "Player1")) > 15);   // at the first group
-        }
-
-        [Fact]
-        public void J5_heroes_monsters_and_pet_trade_blows_kills_count_on_a_normal_floor()
-        {
-            using var g = Saved(Named + I("mini_pet", 0));
-            g.Do("ok");
             bool heroHurt = false, monsterHurt = false, petHit = false, hpBar = false;
-            Until(g, l =>
+            look = Until(g, l =>
             {
                 heroHurt |= Hp(Actor(l, "Player1")) < 440;
                 monsterHurt |= Field(l).Any(a => a.Contains("(Clone)") && Hp(a) < 70);
                 petHit |= l.Contains("damage(Clone): 17\n");   // pet 1: att 20 - def 3
                 hpBar |= l.Contains("Canvas/battleui/hp(Clone): slider 0.");
-                return PlayerPrefs.GetInt("mini_monsterStartIndex") == 1;
+                return Bar(l) > 0;
             });
             Assert.True(heroHurt && monsterHurt && petHit && hpBar);
+            Assert.Equal(1, PlayerPrefs.GetInt("mini_monsterStartIndex"));
+            Assert.True(X(Actor(look, "Player1")) > 15);   // at the first group
             Assert.True(PlayerPrefs.GetInt("minikillonce") >= 1 && PlayerPrefs.GetInt("miniExp") >= 2);
             Assert.Equal(0, PlayerPrefs.GetInt("specialkillonce") + PlayerPrefs.GetInt("mini_monsterStartIndexSpecial"));
             Until(g, l => Actor(l, "Player1").Contains(" Run") && X(Actor(l, "Player1")) > 19, 10);

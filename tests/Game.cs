@@ -17,6 +17,7 @@ namespace tests
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "minifight-" + Guid.NewGuid().ToString("N"));
         public string Prefs => Path.Combine(Dir, "prefs.txt");
         public string ResourcesDir => Path.Combine(Dir, "Resources");
+        readonly Action<string> log = Engine.Log;   // a test may catch the log; it is given back at the end
 
         public Game(int itempay = 1)
         {
@@ -60,6 +61,6 @@ namespace tests
             return last;
         }
         public string Look() => play.Program.Look();
-        public void Dispose() { try { Directory.Delete(Dir, true); } catch (IOException) { } }
+        public void Dispose() { Engine.Log = log; try { Directory.Delete(Dir, true); } catch (IOException) { } }
     }
 }

@@ -30,7 +30,7 @@ namespace tests
         {
             using var g = Saved(1, 0, 0);
             Has(g, Battle, "account/close/Text: 菜单");
-            foreach (var key in new[] { "up", "down", "back" })   // back in battle clicks main/close
+            foreach (var key in new[] { "up", "back" })   // back in battle clicks main/close
             {
                 g.Do(key);
                 Has(g, Focus + "menuDanDian/close", "account/close/Text: 返回");

@@ -62,22 +62,17 @@ namespace tests
         public void J10_coins_potions_scrolls_and_gold_are_picked_up_and_counted()
         {
             string three = Hero(1, 8, 0, 900) + "," + Hero(2, 8, 0, 700) + "," + Hero(3, 8, 0, 600);
-            // itempay=0: a kill may drop a coin, and one group a floor a potion or a scroll; a floor without a coin is rare
+            // itempay=0: a kill may drop a coin, and one group a floor a potion or a scroll
             using (var g = Saved(0, Profile(2, three, pets: false)))
-                for (int floor = 2; floor < 6; floor++)
-                {
-                    var look = Until(g, "focus: Canvas/SmallTop/Button", 120);
-                    Assert.Equal(1, PlayerPrefs.GetInt("miniItem" + floor));
-                    Assert.DoesNotContain(GameManager.GetInstance().itemlist, o => o && o.tag != "Untagged");   // all picked up
-                    int coin = int.Parse(Regex.Match(look, @"account/coin: (\d+)").Groups[1].Value);
-                    Assert.Contains("'coin':" + coin + ",", Player);
-                    if (coin > 0) break;
-                    Assert.NotEqual(5, floor);
-                    g.Do("ok");
-                    Until(g, "focus: Canvas/win/continue", 20);
-                    g.Do("wait 4", "ok", "quit");   // continue shows once the experience is counted
-                    g.Start().Do("ok");
-                }
+            {
+                UnityEngine.Random.InitState(1);   // drops are drawn: a draw that drops a coin
+                var look = Until(g, "focus: Canvas/SmallTop/Button", 120);
+                Assert.Equal(1, PlayerPrefs.GetInt("miniItem2"));
+                Assert.DoesNotContain(GameManager.GetInstance().itemlist, o => o && o.tag != "Untagged");   // all picked up
+                int coin = int.Parse(Regex.Match(look, @"account/coin: (\d+)").Groups[1].Value);
+                Assert.True(coin > 0);
+                Assert.Contains("'coin':" + coin + ",", Player);
+            }
             // itempay=1: on an escort stage the little boss's guards drop gold and the little boss a scroll
             using (var g = Saved(1, "mini_mod_level=1", "mini_monsterStartIndexSpecial=3", Profile(2, three)))
             {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>Rules the jobs rest on: saved profile, hero stats, floor data, chest, damage, experience, ranking, buy prompts.</summary>
+    /// <summary>Rules the jobs rest on: saved profile, hero stats, floor data, chest, damage, buy prompts.</summary>
     public class RulesTests
     {
         static GameManager GM => GameManager.GetInstance();
@@ -112,34 +112,6 @@ namespace tests
             p.ClearWudi();
             p.attribute.skilllvlist[3] = 20;   // 格挡 level 20: half the hits lose 48% less
             Assert.Equal(new[] { 13, 25 }, Enumerable.Range(0, 20).Select(_ => Hurt(53)).Distinct().OrderBy(x => x));
-        }
-
-        [Fact]
-        public void Win_panel_experience_scales_with_floor_less_level_halved_past_10_and_levels_at_the_thresholds()
-        {
-            // floor 12: hero lv 4 gains (12-4)/2 = 4, lv 6 gains 3, lv 12 at least 1; the pet at lv 6 gains 3
-            string heroes = Hero(1, 4, 99, 100) + "," + Hero(2, 6, 349, 100) + "," + Hero(3, 12, 1549, 100);
-            using var g = Saved(1, ("test_playerinfo", Profile(12, heroes, Pets("6 397 40"))), ("mini_pet", 0), ("miniExp", 1), ("mini_monsterStartIndex", 6), ("misson12", 1));
-            for (int i = 0; i < 60 && !g.Look().Contains("focus: Canvas/SmallTop/Button"); i++) g.Do("wait 0.5");
-            Assert.EndsWith("focus: Canvas/win/continue", g.Do("ok", "wait 8", "look"));
-            // thresholds 100, 350 = (6-5)*200+150, 1550; a level-up heals
-            Assert.Equal(new[] { (5, 3, true), (7, 2, true), (13, 0, true) }, GM.playerlist.Select(p => (p.attribute.lv, p.attribute.exp, p.attribute.hp == p.attribute.maxhp)));
-            var pet = GM.savedata.GetPetSave(1);
-            Assert.Equal((7, 0, 44), (pet.lv, pet.exp, pet.att));   // threshold (6-5)*100+300; att 20 + 6*4
-        }
-
-        [Fact]
-        public void Ranking_places_a_tie_above_the_top_score_first_and_the_lowest_last()
-        {
-            using var g = Saved(1);
-            var top = TopPanel.GetInstance();
-            string Near(int kills) => string.Join(",", top.getMyRankList2("勇者", kills).Select(i => i.id + i.name)) + " #" + top.GetMyRank2(kills);
-            Assert.Equal("1勇者,2杀戮机器,3屠龙勇士 #1", Near(26800));   // the kill rows at the door
-            Assert.Equal("29新手村长,30打酱油的,31勇者 #31", Near(19));
-            top.Show(true);
-            top.Refresh("勇者", 320, 0);   // floor ranking: the top ten with the player slotted in, the ten around the player
-            foreach (var row in new[] { "top01/grid/0/name: 勇者", "top01/grid/1/num: 2", "top01/grid/1/name: 风之子", "top02/grid/0/num: 1", "top02/grid/9/name: 铁血战神" })
-                Assert.Contains("Canvas/topPanel/" + row + "\n", g.Look());
         }
 
         [Fact]

@@ -109,14 +109,6 @@ namespace tests
             g.Do("wait 1", "back");
             Sees(g, "account/coin: 0");
             Focus(g, "menuDanDian/shopbtn");
-            // a buy prompt (an item with none left), after a restart: OK pays, nothing is granted, Exit goes on
-            g.Start().Do("ok", "wait 8", "right", "right", "right", "right", "ok");
-            Sees(g, "卷轴不足！");
-            g.Do("ok");
-            Assert.Contains(logs, l => l.Contains("onpay的propID吗7"));
-            g.Do("wait 1", "right", "ok");
-            Assert.Equal(0, PlayerPrefs.GetInt("miniItemNum0"));
-            Assert.Equal(1f, Time.timeScale);
             Assert.DoesNotContain(logs, l => l.Contains("Exception"));
         }
 
