@@ -34,7 +34,11 @@ public class ControlUITV : MonoBehaviour
     public Action<object> upAction;
     public Action<object> downAction;
     public Action<object> backAction;
-    //面板内从哪个控制器进入: 它在栈顶时 UIControl.changeUIInPanel 不再压栈 (未设时为面板自身)
+    /// <summary>
+    /// The controller this one is entered from inside the same panel (set in the inspector);
+    /// UIControl.changeUIInPanel does not push when that one is on top. Unset, UIControl reads it
+    /// as the panel itself.
+    /// </summary>
     public ControlUITV fromUI;
 
     // cell positions of the table's slots, and the table they were made for
