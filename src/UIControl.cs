@@ -140,11 +140,16 @@ public class UIControl : PanelBase
     {
         ControlUITV tempui = obj.GetComponent<ControlUITV>();
 
-        // Only closes the top panel; any other panel is ignored. Closing the sole panel empties
-        // the list, and the next line then throws.
+        // Only closes the top panel; any other panel is ignored. Closing the sole panel leaves no
+        // panel shown.
         if (controlList.Count > 0 && controlList[controlList.Count - 1] == tempui)
         {
             controlList.RemoveAt(controlList.Count - 1);//将当前的排除 
+            if (controlList.Count == 0)
+            {
+                NowShowControlUITV = null;
+                return;
+            }
             ControlUITV lastui = controlList[controlList.Count - 1];//取上一级ui
 
             // A short click delay on the revealed panel keeps the key that closed the top one from

@@ -55,6 +55,17 @@ namespace tests
         }
 
         [Fact]
+        public void Closing_the_only_panel_leaves_none_shown_and_it_opens_again()
+        {
+            Panel("a", "b", "c");
+            UIControl.GetInstance().closeUI(control.gameObject);
+            Assert.Null(UIControl.NowShowControlUITV);
+            UIControl.GetInstance().addUI(control.gameObject);
+            Key(KeyCode.RightArrow);
+            Assert.Equal("b", control.nowBtn.name);
+        }
+
+        [Fact]
         public void Edges_wrap_or_hand_over_and_back_runs_its_action()
         {
             Panel("a", "b", "c", "d", "e", "f");

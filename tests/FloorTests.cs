@@ -87,16 +87,18 @@ namespace tests
             Assert.Equal(0, Bar(look));
             g.Do("wait 0.5");
             Assert.True(X(Actor(g.Look(), "Player1")) > X(Actor(look, "Player1")) + 1.5f);
-            bool heroHurt = false, monsterHurt = false, petHit = false, hpBar = false;
+            bool heroHurt = false, monsterHurt = false, petHit = false, hpBar = false, afloat = false;
             look = Until(g, l =>
             {
+                afloat |= Engine.Roots().Any(r => r.activeSelf && Engine.Peek<minifight.Monster>(r) != null
+                    && Math.Abs(r.transform.position.x - 16.4f) < 0.05f && r.transform.position.y > 0.5f);   // back in its slot after a knockback
                 heroHurt |= Hp(Actor(l, "Player1")) < 440;
                 monsterHurt |= Field(l).Any(a => a.Contains("(Clone)") && Hp(a) < 70);
                 petHit |= l.Contains("damage(Clone): 17\n");   // pet 1: att 20 - def 3
                 hpBar |= l.Contains("Canvas/battleui/hp(Clone): slider 0.");
                 return Bar(l) > 0;
             });
-            Assert.True(heroHurt && monsterHurt && petHit && hpBar);
+            Assert.True(heroHurt && monsterHurt && petHit && hpBar && !afloat);
             Assert.Equal(1, PlayerPrefs.GetInt("mini_monsterStartIndex"));
             Assert.True(X(Actor(look, "Player1")) > 15);   // at the first group
             Assert.True(PlayerPrefs.GetInt("minikillonce") >= 1 && PlayerPrefs.GetInt("miniExp") >= 2);

@@ -129,7 +129,7 @@ namespace tests
         [Fact]
         public void J12_the_door_shows_the_kill_ranking_then_experience_and_continue_loads_the_next_floor()
         {
-            using var g = Saved(1, "mini_monsterStartIndex=5", "mini_Boss1=1", "misson1=1", "mini_pet=0", "minikillonce=7", "miniExp=10",
+            using var g = Saved(1, "mini_monsterStartIndex=5", "mini_Boss1=1", "misson1=1", "mini_pet=0", "minikillonce=7", "miniExp=1000",
                 Profile(1, Hero(1, 1, 24, 400)));
             var look = Until(g, "focus: Canvas/SmallTop/Button", 20);
             Assert.Contains("SmallTop/Monster: 本次击杀：7", look);
@@ -138,13 +138,13 @@ namespace tests
             g.Do("ok");
             Until(g, "focus: Canvas/win/continue", 10);
             look = g.Do("wait 5", "look");
-            Assert.Contains("win/Content/hero1/lv:  等级 2", look);
-            Assert.Contains("win/Content/petLevelUp/attribute/lv: 2", look);
+            Assert.Contains("win/Content/hero1/lv:  等级 7", look);
+            Assert.Contains("win/Content/petLevelUp/attribute/lv: 6", look);
             g.Do("ok");
             Until(g, "loadingfloor/Text: 第 2 关", 10);
             Assert.Contains("'floor':2,'floor50':0,'maxfloor':1,", Player);
-            Assert.Contains("{'id':1,'lv':2,'exp':9,", Player);
-            Assert.Contains("{'id':1,'lv':2,'exp':5,'att':", Player);   // the pet
+            Assert.Contains("{'id':1,'lv':7,'exp':274,", Player);   // 24 + 1000, less 25, 50, 75, 100, 150 and 350
+            Assert.Contains("{'id':1,'lv':6,'exp':245,'att':", Player);   // the pet: 45 + 1000, less 50, 100, 150, 200 and 300
             Assert.Equal(7, PlayerPrefs.GetInt("minikill"));
 
             g.Do("quit");   // floor 100 is followed by 101 on floor 51's data (floor 100 is on world03, 51 on world02)

@@ -139,7 +139,12 @@ namespace tests
             g.Do("right", "ok");
             Focus(g, "menu/quitbtn");
             Assert.False(Engine.Quit);
-            g.Do("ok", "ok");
+            g.Do("ok");
+            minifight.NoticePanel.GetInstance().Refresh("恭喜", "获得了1张炎爆术卷轴！");   // comes while the question is open
+            g.Do("ok");
+            Sees(g, "获得了1张炎爆术卷轴！");
+            Assert.False(Engine.Quit);
+            g.Do("ok");
             Assert.True(Engine.Quit);
         }
 

@@ -200,7 +200,7 @@ public class GameManager : MonoBehaviour
 		if (auto) {
 			// In auto mode, this cancels the pending Invoke of this method so it cannot fire a
 			// second time.
-			CancelInvoke ();
+			CancelInvoke ("GotoWinPanel");
 		}
 		UIControl.GetInstance().closeUI(smallTop);
 		smallTop.transform.FindChild ("Exit/choose").gameObject.SetActive(false);
@@ -358,12 +358,11 @@ public class GameManager : MonoBehaviour
 			case LevelType.Normal:
 				LoadingFloor.GetInstance().LoadFloor("第 " + (savedata.floor + savedata.floor50*50) + " 关");
 				GameObject.Find("Canvas/battleui/Level/LevelTextBg/LevelTextBgImage/LevelText").GetComponent<Text>().text = savedata.floor + savedata.floor50*50 + "关";
-				// Spaces pad the label by digit count. Note that 99 falls into the last branch,
-				// because the middle branch ends below 99.
+				// Spaces pad the label by digit count.
 				if (savedata.floor + savedata.floor50 * 50 < 10) {
 					GameObject.Find("Canvas/battleui/Level/LevelTextBg").GetComponent<Text> ().text =
 						"   " + (savedata.floor + savedata.floor50 * 50) + "关   ";
-				} else if (savedata.floor + savedata.floor50 * 50 >= 10 && savedata.floor + savedata.floor50 * 50 < 99) {
+				} else if (savedata.floor + savedata.floor50 * 50 >= 10 && savedata.floor + savedata.floor50 * 50 < 100) {
 					GameObject.Find("Canvas/battleui/Level/LevelTextBg").GetComponent<Text> ().text =
 						"  " + (savedata.floor + savedata.floor50 * 50) + "关  ";
 				} else {
@@ -1581,7 +1580,7 @@ public class GameManager : MonoBehaviour
 			petobj.transform.localPosition = Vector3.zero;
 		}
 		petobj.transform.localScale = Vector3.one;
-		petobj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		petobj.transform.localRotation = Quaternion.identity;
 		pet.animator = petobj.GetComponent<Animator>();
 		pet.index = PlayerPrefs.GetInt("mini_pet", -1);
 		pet.transform.FindChild("Shadow").gameObject.SetActive(true);

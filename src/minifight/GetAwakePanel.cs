@@ -217,6 +217,7 @@ namespace minifight
             }
             gameObject.SetActive(true);
 
+            CancelInvoke("Disappear");
             Invoke("Disappear" , 2f);
         }
 

@@ -250,7 +250,7 @@ namespace minifight
                     {
                         if (this.transform.position.y > Time.deltaTime * 9)
                         {
-                            this.transform.position -= -Vector3.up * Time.deltaTime * 9;
+                            this.transform.position -= Vector3.up * Time.deltaTime * 9;
                             yield return new WaitForFixedUpdate();
                         }
                         else
@@ -269,7 +269,7 @@ namespace minifight
                         {
                             if (this.transform.position.y > Time.deltaTime * 9)
                             {
-                                this.transform.position -= -Vector3.up * Time.deltaTime * 9;
+                                this.transform.position -= Vector3.up * Time.deltaTime * 9;
                             }
                         }
                     }

@@ -86,10 +86,10 @@ namespace minifight
         GameObject cancelButton;
         public void Refresh(string title, string str,bool isDefense=false,Action okAction=null,bool showCancel=false,bool chooseCancel=false)
         {
-            // Each call overwrites okAction and isDefense, even when the notice is only queued.
-            // The action runs once, after the last queued notice.
-            this.okAction = okAction;
-            this.isDefense = isDefense;
+            // A queued notice without an action or the defence flag keeps those of the notices
+            // before it. The action runs once, after the last queued notice.
+            this.okAction = okAction ?? (transform.gameObject.activeSelf ? this.okAction : null);
+            this.isDefense = isDefense || (transform.gameObject.activeSelf && this.isDefense);
             if (transform.gameObject.activeSelf)
             {
                 titleList.Add(title);

@@ -52,7 +52,7 @@ namespace minifight
                 {
                     obj.transform.localScale = new Vector3(75, 75, 75);
                 }
-                 obj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                 obj.transform.localRotation = Quaternion.identity;
                 // Unscaled time keeps the model animating while the game is paused.
                 obj.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
          

@@ -60,7 +60,7 @@ namespace minifight
             {
                 obj.transform.localScale = new Vector3(75, 75, 75);
             }
-            obj.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            obj.transform.localRotation = Quaternion.identity;
             obj.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
             transform.FindChild("attribute/name").GetComponent<Text>().text = GameManager.GetInstance().localdata.petInfoList[petIndex- 1].name;
            
@@ -74,6 +74,7 @@ namespace minifight
         IEnumerator UpAnimation(int level, int levelUpNum, int att, int attUp)
         {
             showButtonTimer = 0;
+            transform.FindChild("continue").gameObject.SetActive(false);
             // The timer steps 0.1 per 0.1 s, about 2 s in total, and values scale by timer/2, e.g.
             // level 3 with +2 shows 4 at timer 1.
             while (showButtonTimer<=2)

@@ -99,7 +99,7 @@ namespace minifight
                 pet.transform.localScale = new UnityEngine.Vector3(60,60,60);
             else
                 pet.transform.localScale = new UnityEngine.Vector3(75,75,75);
-            pet.transform.localRotation = new UnityEngine.Quaternion(0,0,0,0);
+            pet.transform.localRotation = UnityEngine.Quaternion.identity;
             // Unscaled time keeps the pet animating even if time scale is paused on this panel.
             pet.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;//动画器
             transform.FindChild("Content/petLevelUp/attribute/name").GetComponent<Text>().text = GameManager.GetInstance().localdata.petInfoList[petIndex-1].name;
@@ -146,6 +146,10 @@ namespace minifight
                     up2.SetActive(true);
                     AudioManager.Instance.PlayEffectMusic("levelUp", 0f, 1f);
                     lvupcount++;
+                    // Overflow carries over into the next level: the target and the count drop by
+                    // the threshold reached, so several level-ups can happen in one award.
+                    targetvalue -= maxexp;
+                    currentvalue -= maxexp;
                     GameManager.GetInstance().savedata.PetLevelUp(PlayerPrefs.GetInt("mini_pet") + 1);
                     transform.FindChild("Content/petLevelUp/attribute/lv").GetComponent<Text>().text = GameManager.GetInstance().savedata.GetPetSave(PlayerPrefs.GetInt("mini_pet") + 1).lv + string.Empty;
                     transform.FindChild("Content/petLevelUp/attribute/att").GetComponent<Text>().text = GameManager.GetInstance().savedata.GetPetSave(PlayerPrefs.GetInt("mini_pet") + 1).att + string.Empty;
@@ -163,12 +167,6 @@ namespace minifight
                     GameObject init = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(obj, petFather.parent);
                     init.transform.localPosition = new Vector3(0, 0,-400);//距离屏幕距离
                     init.transform.localScale = Vector3.one;
-
-                    // Overflow carries over into the next level: the target drops by the threshold
-                    // reached and the bar restarts at 0, so several level-ups can happen in one
-                    // award.
-                    targetvalue = targetvalue-(int)currentvalue;
-                    currentvalue = 0;
                 }
                 expText.text = (int)currentvalue+"/"+ maxexp;
                 slider.value = (currentvalue / maxexp)+ 0.1f;
@@ -176,7 +174,7 @@ namespace minifight
             }
             // Only the leftover exp at the final level is saved; level-ups were already saved
             // through PetLevelUp.
-            GameManager.GetInstance().savedata.GetPetSave(PlayerPrefs.GetInt("mini_pet") + 1).exp= (int)currentvalue;
+            GameManager.GetInstance().savedata.GetPetSave(PlayerPrefs.GetInt("mini_pet") + 1).exp= (int)targetvalue;
             ShowButton();
         }
         public void ShowButton()

@@ -65,7 +65,12 @@ namespace minifight
         {
             while (httpgetstringqueue.Count > 0)
             {
-                var quele = httpgetstringqueue.Dequeue();
+                HttpGetStringQueueInfo quele;
+                // Responses are queued on a worker thread, so the queue is shared under a lock.
+                lock (httpgetstringqueue)
+                {
+                    quele = httpgetstringqueue.Dequeue();
+                }
                 quele.action(quele.html);
             }
         }
@@ -85,7 +90,10 @@ namespace minifight
 
                 queueInfo.html = html;
 
-                httpgetstringqueue.Enqueue(queueInfo);
+                lock (httpgetstringqueue)
+                {
+                    httpgetstringqueue.Enqueue(queueInfo);
+                }
             }
             catch (Exception ex)
             {

@@ -220,6 +220,11 @@ namespace minifight
             DOTween.Kill(110);
             DOTween.Kill(113);
             DOTween.Kill(115);
+            // A popup still playing is stopped, so its callbacks cannot run into the next one.
+            if (mySequence != null)
+            {
+                mySequence.Kill();
+            }
         }
 
         /// <summary>

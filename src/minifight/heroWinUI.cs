@@ -165,6 +165,10 @@ namespace minifight
                     AudioManager.Instance.PlayEffectMusic("levelUp");
 
                     lvupcount++;
+                    // Overflow carries into the next level: the threshold just reached comes off
+                    // both the count and the target.
+                    targetvalue -= maxexp;
+                    currentvalue -= maxexp;
                     GameManager.GetInstance().playerlist[playerattribute.id - 1].UpdateLv();
 
                     Refresh(playerattribute);
@@ -193,10 +197,6 @@ namespace minifight
                     var g = UnityEngine.Object.Instantiate(prefab, transform);
                     g.transform.localPosition = new Vector3(0, 0, -400);
                     g.transform.localScale = Vector3.one;
-                    // Overflow carries into the next level: the remaining target drops by the exp
-                    // just banked and counting restarts from zero.
-                    targetvalue = targetvalue - (int)currentvalue;
-                    currentvalue = 0;
                 }
                 int showvalue = (int)currentvalue;
                 expText.text = showvalue + "/" + maxexp;
@@ -204,7 +204,7 @@ namespace minifight
                 yield return new WaitForFixedUpdate();
             }
             // Only the remainder within the final level is stored as the hero's exp.
-            playerattribute.exp = (int)currentvalue;
+            playerattribute.exp = (int)targetvalue;
             WinPanel.GetInstance().ShowButton();
         }
     }

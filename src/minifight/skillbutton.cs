@@ -348,8 +348,11 @@ namespace minifight
                 {
                     int itemnum = PlayerPrefs.GetInt("miniItemNum" + itemId);
                     // The stored count is lowered before the animation plays, so the item is spent
-                    // even if the callback never finishes.
-                    PlayerPrefs.SetInt("miniItemNum" + itemId, itemnum - 1);//扣除战斗道具的数量
+                    // even if the callback never finishes. A free (guide) use leaves it alone.
+                    if (!itemNum.GetComponentInChildren<Text>().text.Equals("免费"))
+                    {
+                        PlayerPrefs.SetInt("miniItemNum" + itemId, itemnum - 1);//扣除战斗道具的数量
+                    }
                     RefreshItemNum();
                 }
                 else

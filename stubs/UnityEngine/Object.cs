@@ -153,6 +153,7 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
         public void Invoke(string method, float delay) => Engine.invokes.Add(new Engine.Invocation { target = this, method = method, time = Time.time + delay });
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this));
+        public void CancelInvoke(string method) => Engine.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == method);
         public static void print(object o) => Debug.Log(o);
     }
 
