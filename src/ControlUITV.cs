@@ -130,10 +130,10 @@ public class ControlUITV : MonoBehaviour
 
     /// <summary>
     /// Replaces the table by btns (count is its length), laid out row by row xNum wide (rows
-    /// follow from count, so yNum only documents the shape), then refreshes. a and b (scroll
-    /// values) are not used.
+    /// follow from count, so yNum only documents the shape), then refreshes. The scroll
+    /// values are not used.
     /// </summary>
-    public void refreshButtonsTable(TVBtn[] btns, int count, int xNum, int yNum = 0, float a = 0, float b = 0)
+    public void refreshButtonsTable(TVBtn[] btns, int count, int xNum, int yNum = 0, float scrollX = 0, float scrollY = 0)
     {
         buttons = btns;
         layoutOf = btns;

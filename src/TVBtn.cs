@@ -320,14 +320,13 @@ public class TVBtn : MonoBehaviour {
 
     public int[] GetBtnIndex()
     {
-        int[] temp = new int[] { IndexX, IndexY };
-        return temp;
+        return new int[] { IndexX, IndexY };
     }
 
     /// <summary>
     /// Only the controller is stored; the two scroll values are not used.
     /// </summary>
-    public void SetMyControlUITV(ControlUITV uitv, float scrollsiewintX, float scrollviewintY)
+    public void SetMyControlUITV(ControlUITV uitv, float scrollX, float scrollY)
     {
         myControlUITV = uitv;
 

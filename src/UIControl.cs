@@ -69,10 +69,8 @@ public class UIControl : PanelBase
         if (canvas)
         {
             Vector3 maincampos = Camera.main.WorldToScreenPoint(worldGo.position);
-            Vector3 point3 = canvas.worldCamera.ScreenToWorldPoint(maincampos);
-            Vector3 point4 = new Vector3(point3.x, point3.y, canvas.transform.position.z);
-
-            return point4;
+            Vector3 canvasPoint = canvas.worldCamera.ScreenToWorldPoint(maincampos);
+            return new Vector3(canvasPoint.x, canvasPoint.y, canvas.transform.position.z);
         }
         else
         {
@@ -81,15 +79,14 @@ public class UIControl : PanelBase
 
     }
 
-    public Vector3 WorldToUIPoint(Vector3 worldGo)
+    public Vector3 WorldToUIPoint(Vector3 worldPos)
     {
         if (canvas)
         {
-            Vector3 maincampos = Camera.main.WorldToScreenPoint(worldGo);
+            Vector3 maincampos = Camera.main.WorldToScreenPoint(worldPos);
 
-            Vector3 point3 = canvas.worldCamera.ScreenToWorldPoint(maincampos);
-            Vector3 point4 = new Vector3(point3.x, point3.y, canvas.transform.position.z);
-            return point4;
+            Vector3 canvasPoint = canvas.worldCamera.ScreenToWorldPoint(maincampos);
+            return new Vector3(canvasPoint.x, canvasPoint.y, canvas.transform.position.z);
         }
         else
         {
