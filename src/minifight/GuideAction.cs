@@ -20,10 +20,10 @@ namespace minifight
         private List<GameObject> talkobjlist = new List<GameObject>();
         private GameObject TalkObjBig;
         private GameObject SkipPanel;
-        private Vector3 va;
-        private Vector3 vb;
-        private Vector3 vc;
-        private Vector3 vm;
+        private Vector3 player1Pos;
+        private Vector3 player2Pos;
+        private Vector3 player3Pos;
+        private Vector3 cameraPos;
 
         /// <summary>
         /// Awake assigns the instance, so callers should run after this object's Awake.
@@ -77,20 +77,20 @@ namespace minifight
             // must all exist.
             for (int i = 0;i< 3 ;i ++)
             {
-                GuidePlayer obj = GameObject.Find("Player"+(i+1)).GetComponent<GuidePlayer>();
-                playerlist.Add(obj);
+                GuidePlayer player = GameObject.Find("Player"+(i+1)).GetComponent<GuidePlayer>();
+                playerlist.Add(player);
 
-                GameObject c = Canvas.transform.FindChild("TalkObj"+(i+1)).gameObject;
-                talkobjlist.Add(c);
-                obj.setTalkObj(c);
-                c.SetActive(false);
+                GameObject talkObj = Canvas.transform.FindChild("TalkObj"+(i+1)).gameObject;
+                talkobjlist.Add(talkObj);
+                player.setTalkObj(talkObj);
+                talkObj.SetActive(false);
             }
             // Start positions are cached before any tween moves the actors, because all the
             // timings in Start are computed from them.
-            va = playerlist[0].transform.localPosition;
-            vb = playerlist[1].transform.localPosition;
-            vc = playerlist[2].transform.localPosition;
-            vm = MainCamera.transform.localPosition;
+            player1Pos = playerlist[0].transform.localPosition;
+            player2Pos = playerlist[1].transform.localPosition;
+            player3Pos = playerlist[2].transform.localPosition;
+            cameraPos = MainCamera.transform.localPosition;
 
 
             GameObject scene = (GameObject)Instantiate(Resources.Load("mini/scene")) ;
@@ -118,30 +118,29 @@ namespace minifight
                 loading.SetActive(false);
             });
 
-            // Walk time until player 2 is beginTalkX short of the camera, e.g. vm.x 10, vb.x 0
-            // gives |10-6.1-0|/1 = 3.9 s.
-            var time1 = Mathf.Abs (vm.x -beginTalkX - vb.x)/(walkspeed);
-            var time2 = Mathf.Abs (vm.x -beginMoveCameraX - vb.x)/(walkspeed);
-            float time3 = 0;
+            // Walk time until player 2 is beginTalkX short of the camera, e.g. cameraPos.x 10,
+            // player2Pos.x 0 gives |10-6.1-0|/1 = 3.9 s.
+            var walkToTalkTime = Mathf.Abs (cameraPos.x -beginTalkX - player2Pos.x)/(walkspeed);
+            float talkTime = 0;
             // Sums the delay column, 0 + 7*3 = 21 s for the current table.
             for (int i = 0; i<talktable.Length  ; i ++ )
             {
-                time3 +=  float.Parse(talktable[i][2]);
+                talkTime +=  float.Parse(talktable[i][2]);
             }
             // The walk spans reaching the talk point, all lines, and 3 s more, e.g. 3.9 + 21 + 3 =
             // 27.9 s.
-            var alltime = time1 + time3 + 3;
+            var alltime = walkToTalkTime + talkTime + 3;
             mySequence.AppendCallback(()=>{
                 // 2.和3走进来
                 playerlist[1].PlayWalk();
                 playerlist[2].PlayWalk();
                 // Once player 2 gets within beginMoveCameraX of the camera, the camera stays 2.3
                 // ahead of it; x only grows, so the camera never pans back.
-                playerlist[1].transform.DOLocalMoveX (vb.x + alltime *walkspeed,alltime).SetEase(Ease.Linear).OnUpdate(()=>{
-                    if (playerlist[1].transform.localPosition.x +beginMoveCameraX  >= vm.x )
+                playerlist[1].transform.DOLocalMoveX (player2Pos.x + alltime *walkspeed,alltime).SetEase(Ease.Linear).OnUpdate(()=>{
+                    if (playerlist[1].transform.localPosition.x +beginMoveCameraX  >= cameraPos.x )
                     {
-                        var q = MainCamera.transform.localPosition;
-                        MainCamera.transform.localPosition = new Vector3(playerlist[1].transform.localPosition.x+ beginMoveCameraX,q.y,q.z);
+                        var nowPos = MainCamera.transform.localPosition;
+                        MainCamera.transform.localPosition = new Vector3(playerlist[1].transform.localPosition.x+ beginMoveCameraX,nowPos.y,nowPos.z);
                     }
                 }).OnComplete(()=>{
                     playerlist[1].PlayWalk();
@@ -149,44 +148,43 @@ namespace minifight
                 });
                 
                 // Same duration and distance as player 2, so the gap between 2 and 3 stays fixed.
-                playerlist[2].transform.DOLocalMoveX (vc.x + alltime *walkspeed,alltime).SetEase(Ease.Linear);
+                playerlist[2].transform.DOLocalMoveX (player3Pos.x + alltime *walkspeed,alltime).SetEase(Ease.Linear);
             }); 
-            mySequence.AppendInterval(time1);
+            mySequence.AppendInterval(walkToTalkTime);
             for (int i = 0; i<talktable.Length  ; i ++ )
             {
-                string[] a = talktable[i];
-                var player = playerlist[int.Parse(a[0])-1];
-                var talkstr = a[1];
-                var time4 = float.Parse(a[2]);
+                string[] row = talktable[i];
+                var player = playerlist[int.Parse(row[0])-1];
+                var talkstr = row[1];
+                var lineDelay = float.Parse(row[2]);
                 // Column 2 is the delay before the line, so the first row (0) speaks as soon as
                 // the talk point is reached. Locals are per iteration, so each callback keeps its
                 // own row.
-                mySequence.AppendInterval(time4);
+                mySequence.AppendInterval(lineDelay);
                 mySequence.AppendCallback(()=>{
                     player.Talk(talkstr);
                 });
             }
             // Waits out the last 3 s of walking, so the boss warning appears as the walk tweens
             // end.
-            mySequence.AppendInterval(alltime - time1 -time3);
+            mySequence.AppendInterval(alltime - walkToTalkTime -talkTime);
             // No interval follows this callback, so player 1's run starts together with the boss
             // warning.
             mySequence.AppendCallback(()=>{
                 // 进入boss
                 TalkObjBig.SetActive(true);
                 TalkObjBig.transform.localScale = Vector3.zero;
-                Tween tween = null;
                 // Pops in over 0.2 s, then pulses 10 half-loops of 0.05 s, 0.5 s in all.
                 TalkObjBig.transform.DOScale(new Vector3(1,1,1),0.2f).SetEase(Ease.InOutBack).OnComplete(()=>{
-                    tween = TalkObjBig.transform.DOScale(new Vector3(0.9f,0.9f,1),0.05f).SetLoops(10,LoopType.Yoyo).SetEase(Ease.InOutBack);
+                    TalkObjBig.transform.DOScale(new Vector3(0.9f,0.9f,1),0.05f).SetLoops(10,LoopType.Yoyo).SetEase(Ease.InOutBack);
                 });
 
                 int number = 0;
                 // Counts 0 to 50 over 5 s, 10 per second, so 30 is reached at 3 s. The activeSelf
                 // check makes the hide and the music happen once, even if 30 is seen on several
                 // frames.
-                var p = DOTween.To(() => number, x => number = x, 50, 5).SetEase(Ease.Linear);
-                Action<int> UpdateTweenED = new Action<int>((num)=>{
+                var countTween = DOTween.To(() => number, x => number = x, 50, 5).SetEase(Ease.Linear);
+                Action<int> onCount = new Action<int>((num)=>{
                     if (num == 30  && TalkObjBig.activeSelf)
                     {
                         TalkObjBig.SetActive(false);
@@ -195,42 +193,42 @@ namespace minifight
                         audiosource.Play();
                     }
                 });
-                p.OnUpdate(()=>{
-                    UpdateTweenED(number);
+                countTween.OnUpdate(()=>{
+                    onCount(number);
                 });
             });
             
             // Player 1 stops 3 units to the right of where player 2's walk ends.
-            var tox = vb.x + alltime *walkspeed + 3;
+            var tox = player2Pos.x + alltime *walkspeed + 3;
 
             // Player 1 must start right of that point, or the run would go backwards.
-            if (tox > va.x) Debug.LogError("2和3走的位置超过了1");
+            if (tox > player1Pos.x) Debug.LogError("2和3走的位置超过了1");
 
             // e.g. 15 units at runspeed 5 takes 3 s.
-            var time5 =Mathf.Abs (va.x - tox)/(runspeed);
+            var runTime =Mathf.Abs (player1Pos.x - tox)/(runspeed);
             mySequence.AppendCallback(()=>{
                 // 1跑出去
                 playerlist[0].PlayRun();
-                playerlist[0].transform.DOLocalMoveX (tox,time5).SetEase(Ease.Linear).OnComplete(()=>{
+                playerlist[0].transform.DOLocalMoveX (tox,runTime).SetEase(Ease.Linear).OnComplete(()=>{
                     playerlist[0].StopRun();
                 });
             }); 
             // The second dialog starts only once player 1 has arrived.
-            mySequence.AppendInterval(time5); 
+            mySequence.AppendInterval(runTime); 
 
             for (int i = 0; i<talktable2.Length  ; i ++ )
             {
-                string[] a = talktable2[i];
-                var player = playerlist[int.Parse(a[0])-1];
-                var talkstr = a[1];
-                var time4 = float.Parse(a[2]);
-                mySequence.AppendInterval(time4);
+                string[] row = talktable2[i];
+                var player = playerlist[int.Parse(row[0])-1];
+                var talkstr = row[1];
+                var lineDelay = float.Parse(row[2]);
+                mySequence.AppendInterval(lineDelay);
                 mySequence.AppendCallback(()=>{
                     player.Talk(talkstr);
                 });
                 // An optional fourth column "2And3Go" sends 2 and 3 off 1 s after that line: they
                 // turn and run 10 units left in 10/5 = 2 s, relative to where they stand.
-                if (a.Length>3 && a[3] == "2And3Go")
+                if (row.Length>3 && row[3] == "2And3Go")
                 {
                     mySequence.AppendInterval(1);
                     mySequence.AppendCallback(()=>{
