@@ -7,7 +7,6 @@ namespace minifight
 {
     public class LocalData
     {
-        private static Dictionary<string, int> jm;
         public List<HeroInfo> herolist = new List<HeroInfo>();
         public List<SkillInfo> skillist = new List<SkillInfo>();
         public List<MonsterInfo> monsterlist = new List<MonsterInfo>();
@@ -29,10 +28,9 @@ namespace minifight
         public void Init(string filename)
         {
             SQLiteDB sql = new SQLiteDB();
-            string assetname = string.Empty;
             // Files under streamingAssets can sit inside a compressed package on some platforms,
             // so they are read through WWW rather than File IO.
-            assetname = Path.Combine(Application.streamingAssetsPath, filename);
+            string assetname = Path.Combine(Application.streamingAssetsPath, filename);
 
 
             WWW www = new WWW(assetname);
@@ -697,8 +695,7 @@ namespace minifight
         /// </summary>
         public float GetAddValueForLv(int _lv)
         {
-            float tempValue = AddValue + (_lv - 1) * lvValue;
-            return tempValue;
+            return AddValue + (_lv - 1) * lvValue;
         }
     }
 
@@ -801,8 +798,7 @@ namespace minifight
             {
                 return 0;
             }
-            float value = att[lv - 1];
-            return value;
+            return att[lv - 1];
         }
 
         public float GetHardAttByLV(int lv)
@@ -812,8 +808,7 @@ namespace minifight
                 return 0;
             }
             // Att is stored as a percentage here: 25 gives 0.25.
-            float value = att[lv - 1] / 100;
-            return value;
+            return att[lv - 1] / 100;
         }
 
         public float GetAvoidByLV(float damage, int lv)
@@ -824,8 +819,7 @@ namespace minifight
             }
             // Returns the part of damage covered by the level's percentage. For damage 200 and Att
             // 25, it returns 50.
-            float value = damage * att[lv - 1] / 100;
-            return value;
+            return damage * att[lv - 1] / 100;
         }
 
         public float GetAtt2ByLV(int lv)
@@ -834,8 +828,7 @@ namespace minifight
             {
                 return 0;
             }
-            float value = att2[lv - 1];
-            return value;
+            return att2[lv - 1];
         }
 
         /*
@@ -848,15 +841,15 @@ namespace minifight
             {
                 index = 1;
             }
-            float att1 = GetAttByLV(index);
-            float att2 = GetAtt2ByLV(index);
+            float att1Value = GetAttByLV(index);
+            float att2Value = GetAtt2ByLV(index);
 
             // An Att2 value of 0 at level 1 means des has only the {0} placeholder. Otherwise des
             // also uses {1}.
-            if (this.att2[0] == 0)
-                return string.Format(des, "<color=#DA0000FF>" + att1 + "</color>");
+            if (att2[0] == 0)
+                return string.Format(des, "<color=#DA0000FF>" + att1Value + "</color>");
             else
-                return string.Format(des, "<color=#DA0000FF>" + att1 + "</color>", "<color=#DA0000FF>" + att2 + "</color>");
+                return string.Format(des, "<color=#DA0000FF>" + att1Value + "</color>", "<color=#DA0000FF>" + att2Value + "</color>");
         }
     }
    
@@ -935,13 +928,13 @@ namespace minifight
         public int randEquip()
         {
             int total = 0;
-            int total1 = 0;
+            int intervalStart = 0;
             List<Interval> intervallist = new List<Interval>();
             for (int i = 0; i < equipquality.Count; i++)
             {
                 total += equiprand[i];
-                intervallist.Add(new Interval(total1, total1 + equiprand[i]));
-                total1 += equiprand[i];
+                intervallist.Add(new Interval(intervalStart, intervalStart + equiprand[i]));
+                intervalStart += equiprand[i];
             }
             // If all weights are 0, no interval can hold the roll and the method returns 0.
             int random = UnityEngine.Random.Range(0, total);

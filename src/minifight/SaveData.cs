@@ -219,7 +219,7 @@ namespace minifight
             herosave.id = id;
             herosave.lv = 1;
             // At level 1, hp is the per-level hp once plus originalhp.
-            herosave.hp = hero.hp * (1) + hero.originalhp;
+            herosave.hp = hero.hp + hero.originalhp;
             for (int j = 0; j < hero.skilllist.Count; j++)
             {
                 // The first two skills start at level 1 and every later skill starts at 0
@@ -420,13 +420,13 @@ namespace minifight
 
         public AttributeShopSave GetAttributeShopSave(int tar, Addition type)
         {
-            foreach (var a in attributeShopSaveList)
+            foreach (var shopSave in attributeShopSaveList)
             {
                 // A purchase is matched by the pair (target, attribute). The first match in the
                 // list wins.
-                if (a.Target == tar && a.Attribute == type)
+                if (shopSave.Target == tar && shopSave.Attribute == type)
                 {
-                    return a;
+                    return shopSave;
                 }
             }
             return null;

@@ -43,26 +43,26 @@ namespace minifight
             toplist01.Clear();
             toplist02.Clear();
 
-            Transform t2 = transform.FindChild("top01");
-            if (t2)
+            Transform top01 = transform.FindChild("top01");
+            if (top01)
             {
-                Transform t3 = t2.FindChild("grid");
-                foreach (Transform ta in t3)
+                Transform grid01 = top01.FindChild("grid");
+                foreach (Transform row in grid01)
                 {
                     topinfoUI ui = new topinfoUI();
-                    ui.Init(ta);
+                    ui.Init(row);
                     toplist01.Add(ui);
                 }
             }
 
-            Transform t4 = transform.FindChild("top02");
-            if (t4)
+            Transform top02 = transform.FindChild("top02");
+            if (top02)
             {
-                Transform t5 = t4.FindChild("grid");
-                foreach (Transform tb in t5)
+                Transform grid02 = top02.FindChild("grid");
+                foreach (Transform row in grid02)
                 {
                     topinfoUI ui = new topinfoUI();
-                    ui.Init(tb);
+                    ui.Init(row);
                     toplist02.Add(ui);
                 }
             }
@@ -82,8 +82,7 @@ namespace minifight
         {
             SQLiteDB db = new SQLiteDB();
 
-            string url = string.Empty;
-            url = Path.Combine(Application.streamingAssetsPath, filename);
+            string url = Path.Combine(Application.streamingAssetsPath, filename);
             WWW www = new WWW(url);
             while (!www.isDone) { }
             if (www.bytes.Length > 0)
