@@ -12,10 +12,10 @@ namespace minifight
 {
     struct HttpGetStringQueueInfo
     {
-        public HttpGetStringQueueInfo(HttpWebRequest rs, Action<string> a)
+        public HttpGetStringQueueInfo(HttpWebRequest request, Action<string> action)
         {
-            action = a;
-            request = rs;
+            this.action = action;
+            this.request = request;
             html = string.Empty;
         }
         public HttpWebRequest request;
@@ -58,7 +58,7 @@ namespace minifight
         public void Get(string url, Action<string> action)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            IAsyncResult result = request.BeginGetResponse(new AsyncCallback(GetResponseCallback), new HttpGetStringQueueInfo(request, action));
+            request.BeginGetResponse(new AsyncCallback(GetResponseCallback), new HttpGetStringQueueInfo(request, action));
         }
 
         void Update()
@@ -80,9 +80,9 @@ namespace minifight
             try
             {
                 HttpGetStringQueueInfo queueInfo = (HttpGetStringQueueInfo)asyncResult.AsyncState;
-                HttpWebRequest request1 = queueInfo.request;
+                HttpWebRequest request = queueInfo.request;
 
-                HttpWebResponse response = (HttpWebResponse)request1.EndGetResponse(asyncResult);
+                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asyncResult);
                 Stream stream = response.GetResponseStream();
                 StreamReader streamReader = new StreamReader(stream, Encoding.UTF8);
                 string html = streamReader.ReadToEnd();
@@ -109,20 +109,18 @@ namespace minifight
 		public static int ConvertDateTimeInt(System.DateTime time)
         {
             System.DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            int t = (int)(time - startTime).TotalSeconds;
-
-            return t;
+            return (int)(time - startTime).TotalSeconds;
         }
 
-        public static string GetMD5HashFromFile(string input)
+        public static string GetMD5Hash(string input)
         {
             MD5 md5 = MD5.Create();
-            byte[] result = Encoding.UTF8.GetBytes(input);
-            byte[] data = md5.ComputeHash(result);
+            byte[] inputBytes = Encoding.UTF8.GetBytes(input);
+            byte[] hash = md5.ComputeHash(inputBytes);
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < data.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                stringBuilder.Append(data[i].ToString("X2"));
+                stringBuilder.Append(hash[i].ToString("X2"));
             }
             return stringBuilder.ToString().ToLower();
         }
@@ -148,15 +146,14 @@ namespace minifight
 
                 int cspan = ConvertDateTimeInt(DateTime.Now);
 
-                string _key = this.key;
                 Dictionary<string, string> query = new Dictionary<string, string>();
                 query["AccountName"] = accountName;
 
 
                 JsonData queryjson = ((JsonData)JsonMapper.ToJson(query));
 
-                string codestr = "account" + queryjson.ToString() + cspan + _key;
-                string md5 = GetMD5HashFromFile(codestr);
+                string codestr = "account" + queryjson.ToString() + cspan + key;
+                string md5 = GetMD5Hash(codestr);
 
                 string _url = baseurl + "api/getdata1?TableName=account&Where=" + Uri.EscapeDataString(queryjson.ToString()) + "&time=" + cspan + "&token=" + md5;
 
@@ -228,7 +225,7 @@ namespace minifight
             {
 
                 string cspan = ConvertDateTimeInt(DateTime.Now).ToString();
-                string md5 = GetMD5HashFromFile(accoutName + cspan + key);
+                string md5 = GetMD5Hash(accoutName + cspan + key);
 
                 string url = baseurl +"account/createrole?AccountName="+Uri.EscapeDataString(accoutName ?? string.Empty)+ "&time="+ cspan+ "&token="+ md5;
 
