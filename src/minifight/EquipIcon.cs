@@ -64,7 +64,6 @@ namespace minifight
 
 		GameObject lockobj;
 
-		GameObject[] qua = new GameObject[4];
 
 		public void Init(Transform t)
 		{
@@ -106,8 +105,7 @@ namespace minifight
 				} else {
 					lv.gameObject.SetActive (false);
 				}
-				int q = equipinfo.quality;
-				setQuality(q);	
+				setQuality(equipinfo.quality);	
 				tubiao.color = Color.white;
 			} else {
 				// With neither save nor info the slot is left unchanged.
@@ -117,7 +115,6 @@ namespace minifight
 				Bg.sprite = UIManager.GetInstance().GetSprite ("ui/equip/ui_zbk5");
 				tubiao.color = Color.black;
 			}
-			int type = equipinfo.equipType;
 			tubiao.sprite = UIManager.GetInstance().GetSprite ("ui/equip/" + equipinfo.pic);
 		}
 

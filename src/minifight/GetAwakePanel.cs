@@ -156,7 +156,7 @@ namespace minifight
             if (awakeHero)
                 Object.Destroy(awakeHero);
             GameObject awakeObj = Resources.Load("mini/Player" + heroID) as GameObject;
-            awakeHero = (GameObject)Object.Instantiate(awakeObj, transform.FindChild("after/Awake"));
+            awakeHero = Object.Instantiate(awakeObj, transform.FindChild("after/Awake"));
             awakeHero.transform.localPosition = new Vector3(0, 6, -295f);
             awakeHero.transform.localScale = Vector3.one * 75;
             awakeHero.transform.localRotation = Quaternion.Euler(new Vector3(0, 168, 0));

@@ -114,8 +114,8 @@ namespace minifight
 				{
 					UnityEngine.Object.Destroy (heroinit);
 				}
-				GameObject ori = Resources.Load ("mini/Player" + 2) as GameObject;
-				heroinit = (GameObject)UnityEngine.Object.Instantiate (ori, transform);
+				GameObject prefab = Resources.Load ("mini/Player" + 2) as GameObject;
+				heroinit = UnityEngine.Object.Instantiate (prefab, transform);
 				heroinit.transform.localPosition = new Vector3 (-194, -33 , -295f);
 				heroinit.transform.localScale = Vector3.one * 90f;
 				heroinit.transform.localRotation = Quaternion.Euler (new Vector3 (0, 168f, 0));
@@ -128,8 +128,8 @@ namespace minifight
 				{
 					UnityEngine.Object.Destroy (heroinit);
 				}
-				GameObject ori = Resources.Load ("mini/Player" + 3) as GameObject;
-				heroinit = (GameObject)UnityEngine.Object.Instantiate (ori, transform);
+				GameObject prefab = Resources.Load ("mini/Player" + 3) as GameObject;
+				heroinit = UnityEngine.Object.Instantiate (prefab, transform);
 				heroinit.transform.localPosition = new Vector3 (-194, -33 , -295f);
 				heroinit.transform.localScale = Vector3.one * 90f;
 				heroinit.transform.localRotation = Quaternion.Euler (new Vector3 (0, 168f, 0));

@@ -17,7 +17,7 @@ namespace minifight
         Slider slider;
         static LoadingPanel _instance;
          Text TipText;
-        int tips;
+        int tipIndex;
         public static LoadingPanel GetInstance()
         {
             if (_instance == null)
@@ -49,8 +49,7 @@ namespace minifight
             if (this._tiplist.Count>0)
             {
                 int index = UnityEngine.Random.Range(0, _tiplist.Count);
-                string tipname = _tiplist[index];
-                 TipText.text = tipname;
+                 TipText.text = _tiplist[index];
                 _tiplist.RemoveAt(index);
                 TipText.gameObject.SetActive(true);
             }else
@@ -93,17 +92,17 @@ namespace minifight
             {
                 transform.FindChild("Tip"+i).gameObject.SetActive(false);
             }
-            transform.FindChild("Tip" +tips).gameObject.SetActive(true);
-            transform.FindChild("Description").GetComponent<Text>().text = GameManager.GetInstance().localdata.descriptionlist[tips];
+            transform.FindChild("Tip" +tipIndex).gameObject.SetActive(true);
+            transform.FindChild("Description").GetComponent<Text>().text = GameManager.GetInstance().localdata.descriptionlist[tipIndex];
             // Cycles the tip index 0..7 when itempay is set, otherwise only 0..2. It advances
             // after display, so the next load shows the next tip.
             if (GameManager.GetInstance().itempay)
             {
-                tips = tips + 1 > 7 ? 0 : tips + 1;
+                tipIndex = tipIndex + 1 > 7 ? 0 : tipIndex + 1;
             }
             else
             {
-                tips = tips + 1 > 2 ? 0 : tips + 1;
+                tipIndex = tipIndex + 1 > 2 ? 0 : tipIndex + 1;
             }
 
             showTip();

@@ -69,11 +69,11 @@ namespace minifight
             {
                 // Elapsed and remaining time both come from the saved death time, so the count
                 // survives reopening the panel.
-                TimeSpan ts = DateTime.Now - deadDate;
-                TimeSpan endTime = deadDate.AddSeconds(relivetime) - DateTime.Now;
+                TimeSpan elapsed = DateTime.Now - deadDate;
+                TimeSpan timeLeft = deadDate.AddSeconds(relivetime) - DateTime.Now;
                 // Once the wait is over, focus moves to the free revive button (index 0) and the
                 // paid one is locked.
-                if (ts.TotalSeconds >= relivetime)
+                if (elapsed.TotalSeconds >= relivetime)
                 {
                     active = false;
                     waiting.SetActive(false);
@@ -91,11 +91,11 @@ namespace minifight
                 else
                 {
                     // Fraction of the wait gone, e.g. 15 s into a 60 s wait gives 0.5.
-                    slider.value = (float)ts.TotalSeconds / (float)relivetime;
+                    slider.value = (float)elapsed.TotalSeconds / relivetime;
 
                     // Minutes and seconds are zero-padded, so 65 s left shows as 01:05.
-                    string m = endTime.Minutes >= 10 ? "" + endTime.Minutes : "0" + endTime.Minutes;
-                    string s = endTime.Seconds >= 10 ? "" + endTime.Seconds : "0" + endTime.Seconds;
+                    string m = timeLeft.Minutes >= 10 ? "" + timeLeft.Minutes : "0" + timeLeft.Minutes;
+                    string s = timeLeft.Seconds >= 10 ? "" + timeLeft.Seconds : "0" + timeLeft.Seconds;
                     timeText.text = m + ":" + s;
                 }
             }
@@ -153,7 +153,7 @@ namespace minifight
             mono.StartCoroutine(reliveAnim());
             
             GameObject txt = Resources.Load("mini/ui/skill") as GameObject;
-            GameObject txtSkill = (GameObject)GameObject.Instantiate(txt, GameObject.Find("Message").transform);
+            GameObject txtSkill = GameObject.Instantiate(txt, GameObject.Find("Message").transform);
             txtSkill.transform.localScale = Vector3.one;
             Text tSkill = txtSkill.GetComponentInChildren<Text>();
             tSkill.text = "英雄已复活";

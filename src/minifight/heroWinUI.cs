@@ -26,19 +26,19 @@ namespace minifight
         public void Init(Transform t, int id)
         {
             transform = t;
-            var p = Resources.Load("mini/Player" + id) as GameObject;
-            var pp = (GameObject)UnityEngine.Object.Instantiate(p, transform);
-            pp.transform.localPosition = new Vector3(0, 41.5f, -295);
-            pp.transform.localScale = Vector3.one * 80;
-            pp.transform.localRotation = Quaternion.Euler(new Vector3(0, 168, 0));
-            animator = pp.GetComponent<Animator>();
+            var prefab = Resources.Load("mini/Player" + id) as GameObject;
+            var model = UnityEngine.Object.Instantiate(prefab, transform);
+            model.transform.localPosition = new Vector3(0, 41.5f, -295);
+            model.transform.localScale = Vector3.one * 80;
+            model.transform.localRotation = Quaternion.Euler(new Vector3(0, 168, 0));
+            animator = model.GetComponent<Animator>();
             for (int i = 0; i < upImages.Length; i++)
             {
                 upImages[i] = t.FindChild("Up" + i).gameObject;
             }
             // The spawned model is display-only, so its Player component is removed after the
             // Animator has been taken from it.
-            UnityEngine.Object.Destroy(pp.GetComponent<Player>());
+            UnityEngine.Object.Destroy(model.GetComponent<Player>());
         }
 
         public void HideUp()
@@ -200,7 +200,7 @@ namespace minifight
                 }
                 int showvalue = (int)currentvalue;
                 expText.text = showvalue + "/" + maxexp;
-                slider.value = (float)currentvalue / maxexp + 0.1f;
+                slider.value = currentvalue / maxexp + 0.1f;
                 yield return new WaitForFixedUpdate();
             }
             // Only the remainder within the final level is stored as the hero's exp.
