@@ -362,8 +362,7 @@ namespace minifight
                 }
             }
             int target = list[UnityEngine.Random.Range(0, list.Count)];
-            Monster mon = monsterlist[target];
-            return mon;
+            return monsterlist[target];
         }
 
         /// <summary>
@@ -373,10 +372,10 @@ namespace minifight
         public GameObject InitFx(string name, Transform head, float x = 0, float y = 0, float z = 0)
         {
             var effectObj = Resources.Load("mini/fx/" + name) as GameObject;
-            GameObject gameObj = null;
+            GameObject gameObj;
             if (head != null)
             {
-                gameObj = (GameObject)MonoBehaviour.Instantiate(effectObj, head);
+                gameObj = MonoBehaviour.Instantiate(effectObj, head);
                 gameObj.transform.localPosition = Vector3.zero;
             }
             else

@@ -58,7 +58,7 @@ public class GameManager : MonoBehaviour
 	private int monstercount1;
 	private int monstercount2;
 
-	Queue<int> att = new Queue<int>();
+	Queue<int> bombAttackQueue = new Queue<int>();
 
 	List<topinfoUI> topuilist1 = new List<topinfoUI> ();
 
@@ -172,7 +172,7 @@ public class GameManager : MonoBehaviour
 			for(int i = 0; i < 3; i++)
 			{
 				ItemType itemType = (ItemType)Enum.ToObject(typeof(ItemType), PlayerPrefs.GetInt("mini_Item" + i, 0));
-				if((int)itemType != 0)
+				if(itemType != ItemType.None)
 				{
 					PlayerPrefs.SetInt("mini_Item" + i, 0);
 					savedata.EatItem(itemType);
@@ -256,8 +256,8 @@ public class GameManager : MonoBehaviour
 			enterDoorOnce = false;
 			AudioManager.Instance.StopBgMusic ();
 			AudioManager.Instance.PlayEffectMusic ("win", 0f, 1f);
-			List<TopInfo> mylist = null;
-			int playerrank = 0;
+			List<TopInfo> mylist;
+			int playerrank;
 			if (levelType == LevelType.Normal) {
 				smallTop.transform.FindChild("Monster").GetComponent<Text> ().text = "本次击杀：" + PlayerPrefs.GetInt ("minikillonce", 0);
 				smallTop.transform.FindChild("MonsterTotal").GetComponent<Text> ().text = "累计击杀：" + (PlayerPrefs.GetInt ("minikillonce", 0) + PlayerPrefs.GetInt ("minikill", 0));
@@ -406,14 +406,14 @@ public class GameManager : MonoBehaviour
 						int itemcount = floorinfo.GetItemcount () - PlayerPrefs.GetInt ("miniItem" + (savedata.floor + savedata.floor50 * 50), 0);
 						while (itemIndex.Count < itemcount) {
 							int index = UnityEngine.Random.Range (PlayerPrefs.GetInt ("mini_monsterStartIndex", 0), monstercount);
-							bool flag = false;
+							bool alreadyPicked = false;
 							for (int i = 0; i < itemIndex.Count; i++) {
 								if (itemIndex [i] == index) {
-									flag = true;
+									alreadyPicked = true;
 									break;
 								}
 							}
-							if (!flag) {
+							if (!alreadyPicked) {
 								itemIndex.Add (index);
 							}
 						}
@@ -476,7 +476,7 @@ public class GameManager : MonoBehaviour
 							}
 							MonsterInfo monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 							GameObject mprefab = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-							GameObject obj = GameObject.Instantiate(mprefab) as GameObject;
+							GameObject obj = GameObject.Instantiate(mprefab);
 							obj.transform.position = new Vector3((i + 1) * (82f / monstercount), 0f, 0f);
 							obj.transform.rotation = Quaternion.Euler(0, -84, 0);
 							Monster monster = obj.GetComponent<Monster>();
@@ -500,7 +500,7 @@ public class GameManager : MonoBehaviour
 							for (int k = 0; k < smallCount; k++) {
 								monsterinfo = localdata.GetMonsterInfo (floorinfo.RandMonster ());
 								GameObject mprefab2 = Resources.Load ("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-								GameObject obj2 = GameObject.Instantiate (mprefab2) as GameObject;
+								GameObject obj2 = GameObject.Instantiate (mprefab2);
 								// Each extra monster stands 1 unit further right and 0.3 units
 								// nearer than the one before it. The extras share the leader's
 								// item flag.
@@ -521,7 +521,7 @@ public class GameManager : MonoBehaviour
 						if(PlayerPrefs.GetInt("mini_Boss" + (savedata.floor + savedata.floor50 * 50), 0) == 0)
 						{
 							GameObject mprefab = Resources.Load("mini/monster/" + floorinfo.boss) as GameObject;
-							GameObject obj = GameObject.Instantiate(mprefab) as GameObject;
+							GameObject obj = GameObject.Instantiate(mprefab);
 							obj.transform.position = new Vector3(92f, 0f, 0f);
 							obj.transform.rotation = Quaternion.Euler(0, -84, 0);
 							Monster monster = obj.GetComponent<Monster>();
@@ -531,9 +531,9 @@ public class GameManager : MonoBehaviour
 							// of 50 mapped to 50 rather than to 0.
 							if(localdata.hasDialogue(savedata.floor % 50 == 0 ? 50 : savedata.floor % 50))
 							{
-								GameObject makephoto = Instantiate(Resources.Load("mini/talk")) as GameObject;
-								makephoto.transform.position = new Vector3(88f, 0f, 0f);
-								itemlist.Add(makephoto);
+								GameObject talkMarker = Instantiate(Resources.Load("mini/talk")) as GameObject;
+								talkMarker.transform.position = new Vector3(88f, 0f, 0f);
+								itemlist.Add(talkMarker);
 							}
 							GameObject.Find("Canvas/battleui/skill/boss").SetActive(true);
 							GameObject.Find("Canvas/battleui/skill/noBoss").SetActive(false);
@@ -552,7 +552,7 @@ public class GameManager : MonoBehaviour
 					//装备箱
 					if (itempay && PlayerPrefs.GetInt ("mini_MysteryBox", 0) ==1) {
 						GameObject boxprefab = Resources.Load("mini/box") as GameObject;
-						GameObject obj2 = GameObject.Instantiate(boxprefab) as GameObject;
+						GameObject obj2 = GameObject.Instantiate(boxprefab);
 						obj2.transform.position = new Vector3(92f, 0f, 0f);
 						obj2.transform.SetParent (transform.parent);
 						obj2.transform.localPosition = obj2.transform.localPosition+new Vector3(1,0,0);
@@ -562,13 +562,13 @@ public class GameManager : MonoBehaviour
 					}
 					else if (PlayerPrefs.GetInt ("mini_Chest", 0) == 1) {
 						GameObject boxprefab = Resources.Load("mini/box") as GameObject;
-						GameObject obj2 = GameObject.Instantiate(boxprefab) as GameObject;
+						GameObject obj2 = GameObject.Instantiate(boxprefab);
 						obj2.transform.position = new Vector3(92f, 0f, 0f);
 						obj2.transform.SetParent (transform.parent);
 						obj2.transform.rotation = boxprefab.transform.rotation;
 					} else if(PlayerPrefs.GetInt ("mini_SpecialBox",0)>0){
 						GameObject boxprefab = Resources.Load("mini/box") as GameObject;
-						GameObject obj2 = GameObject.Instantiate(boxprefab) as GameObject;
+						GameObject obj2 = GameObject.Instantiate(boxprefab);
 						obj2.transform.position = new Vector3(92f, 0f, 0f);
 						obj2.transform.SetParent (transform.parent);
 						obj2.transform.localPosition = obj2.transform.localPosition+new Vector3(1,0,0);
@@ -603,9 +603,8 @@ public class GameManager : MonoBehaviour
 					// c1+c2+2 or more means every wave is cleared.
 					if (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) - 1 > monstercount1 + monstercount2) {
 						if (PlayerPrefs.GetInt ("mini_SpecialBox",-1) != -1) {
-							int ty = (int)levelHardType;
 							GameObject boxprefab = Resources.Load("mini/box") as GameObject;
-							GameObject obj2 = GameObject.Instantiate(boxprefab,villager2.transform) as GameObject;
+							GameObject obj2 = GameObject.Instantiate(boxprefab,villager2.transform);
 							obj2.transform.localPosition = Vector2.zero;
 							obj2.transform.SetParent (transform.parent);
 							obj2.transform.localPosition = obj2.transform.localPosition+new Vector3(8,0,0);
@@ -655,7 +654,7 @@ public class GameManager : MonoBehaviour
 				{
 					MonsterInfo monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					GameObject mprefab = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj = GameObject.Instantiate(mprefab) as GameObject;
+					GameObject obj = GameObject.Instantiate(mprefab);
 					// In defence, the whole line is shifted left by the ground already covered,
 					// minus 15, so the remaining enemies start near the villager, who stands at x
 					// 6.
@@ -665,7 +664,7 @@ public class GameManager : MonoBehaviour
 					monster.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					GameObject mprefab2 = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj2 = GameObject.Instantiate(mprefab2) as GameObject;
+					GameObject obj2 = GameObject.Instantiate(mprefab2);
 					// Every special-floor group is a leader plus two extra monsters, placed 1.5
 					// units behind it on either side of its lane.
 					obj2.transform.position = obj.transform.position + new Vector3(1.5f, 0, -1);
@@ -675,7 +674,7 @@ public class GameManager : MonoBehaviour
 					monster2.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					mprefab2 = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					obj2 = GameObject.Instantiate(mprefab2) as GameObject;
+					obj2 = GameObject.Instantiate(mprefab2);
 					obj2.transform.position = obj.transform.position + new Vector3(1.5f, 0, 1);
 					obj2.transform.rotation = Quaternion.Euler(0, -84, 0);
 					monster2 = obj2.GetComponent<Monster>();
@@ -688,14 +687,14 @@ public class GameManager : MonoBehaviour
 				for(int i = PlayerPrefs.GetInt("mini_monsterStartIndexSpecial", 0) > monstercount1 + 1 ? PlayerPrefs.GetInt("mini_monsterStartIndexSpecial", 0) : monstercount1 + 1; i < monstercount1 + monstercount2 + 1; i++) {
 					MonsterInfo monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					GameObject mprefab = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj = GameObject.Instantiate(mprefab) as GameObject;
+					GameObject obj = GameObject.Instantiate(mprefab);
 					obj.transform.position = new Vector3((i + 1) * (modlong / (monstercount1 + monstercount2 + 1)), 0f, 0f) - ((levelType == LevelType.Defense ? (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) * new Vector3 (84f / (monstercount1 + monstercount2 + 1), 0, 0) - new Vector3 (15, 0, 0)):Vector3.zero));
 					obj.transform.rotation = Quaternion.Euler(0, -84, 0);
 					Monster monster = obj.GetComponent<Monster>();
 					monster.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					GameObject mprefab2 = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj2 = GameObject.Instantiate(mprefab2) as GameObject;
+					GameObject obj2 = GameObject.Instantiate(mprefab2);
 					obj2.transform.position = obj.transform.position + new Vector3(1.5f, 0, -1);
 					obj2.transform.rotation = Quaternion.Euler(0, -84, 0);
 					Monster monster2 = obj2.GetComponent<Monster>();
@@ -703,7 +702,7 @@ public class GameManager : MonoBehaviour
 					monster2.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo(floorinfo.RandMonster());
 					mprefab2 = Resources.Load("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					obj2 = GameObject.Instantiate(mprefab2) as GameObject;
+					obj2 = GameObject.Instantiate(mprefab2);
 					obj2.transform.position = obj.transform.position + new Vector3(1.5f, 0, 1);
 					obj2.transform.rotation = Quaternion.Euler(0, -84, 0);
 					monster2 = obj2.GetComponent<Monster>();
@@ -714,14 +713,14 @@ public class GameManager : MonoBehaviour
 				// The little boss spawns only if its slot has not been passed.
 				if (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) < monstercount1 + 1) {
 					GameObject mprefab = Resources.Load ("mini/monster/" + floorinfo.GetBossPrefabId(false)) as GameObject;
-					GameObject obj = GameObject.Instantiate (mprefab) as GameObject;
+					GameObject obj = GameObject.Instantiate (mprefab);
 					obj.transform.position = new Vector3 ((monstercount1 + 1) * (modlong / (monstercount1 + monstercount2 + 1)), 0f, 0f) - ((levelType == LevelType.Defense ? (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) * new Vector3 (84f / (monstercount1 + monstercount2 + 1), 0, 0) - new Vector3 (15, 0, 0)):Vector3.zero));
 					obj.transform.rotation = Quaternion.Euler (0, -84, 0);
 					Monster monster = obj.GetComponent<Monster> ();
 					monster.attribute.id = floorinfo.littleBoss;
 					MonsterInfo monsterinfo = localdata.GetMonsterInfo (floorinfo.RandMonster ());
 					GameObject mprefab2 = Resources.Load ("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj2 = GameObject.Instantiate (mprefab2) as GameObject;
+					GameObject obj2 = GameObject.Instantiate (mprefab2);
 					obj2.transform.position = monster.transform.position + new Vector3 (1.5f, 0, -1);
 					obj2.transform.rotation = Quaternion.Euler (0, -84, 0);
 					Monster monster2 = obj2.GetComponent<Monster> ();
@@ -729,7 +728,7 @@ public class GameManager : MonoBehaviour
 					monster2.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo (floorinfo.RandMonster ());
 					mprefab2 = Resources.Load ("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					obj2 = GameObject.Instantiate (mprefab2) as GameObject;
+					obj2 = GameObject.Instantiate (mprefab2);
 					obj2.transform.position = monster.transform.position + new Vector3 (1.5f, 0, 1);
 					obj2.transform.rotation = Quaternion.Euler (0, -84, 0);
 					monster2 = obj2.GetComponent<Monster> ();
@@ -742,7 +741,7 @@ public class GameManager : MonoBehaviour
 				// the same progress shift as the waves.
 				if (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) < monstercount1 + monstercount2 + 2) {
 					GameObject mprefab = Resources.Load ("mini/monster/" + floorinfo.GetBossPrefabId(true)) as GameObject;
-					GameObject obj = GameObject.Instantiate (mprefab) as GameObject;
+					GameObject obj = GameObject.Instantiate (mprefab);
 					if (levelType == LevelType.Defense) {
 						obj.transform.position = new Vector3 (96f, 0f, 0f) - (PlayerPrefs.GetInt ("mini_monsterStartIndexSpecial", 0) * new Vector3 (84f / (monstercount1 + monstercount2 + 1), 0, 0) - new Vector3 (15, 0, 0));
 
@@ -754,7 +753,7 @@ public class GameManager : MonoBehaviour
 					monster.attribute.id = floorinfo.boss;
 					MonsterInfo monsterinfo = localdata.GetMonsterInfo (floorinfo.RandMonster ());
 					GameObject mprefab2 = Resources.Load ("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					GameObject obj2 = GameObject.Instantiate (mprefab2) as GameObject;
+					GameObject obj2 = GameObject.Instantiate (mprefab2);
 					obj2.transform.position = monster.transform.position + new Vector3 (1.5f, 0, -1);
 					obj2.transform.rotation = Quaternion.Euler (0, -84, 0);
 					Monster monster2 = obj2.GetComponent<Monster> ();
@@ -762,7 +761,7 @@ public class GameManager : MonoBehaviour
 					monster2.attribute.id = monsterinfo.id;
 					monsterinfo = localdata.GetMonsterInfo (floorinfo.RandMonster ());
 					mprefab2 = Resources.Load ("mini/monster/" + monsterinfo.usePrefab) as GameObject;
-					obj2 = GameObject.Instantiate (mprefab2) as GameObject;
+					obj2 = GameObject.Instantiate (mprefab2);
 					obj2.transform.position = monster.transform.position + new Vector3 (1.5f, 0, 1);
 					obj2.transform.rotation = Quaternion.Euler (0, -84, 0);
 					monster2 = obj2.GetComponent<Monster> ();
@@ -774,9 +773,8 @@ public class GameManager : MonoBehaviour
 					GameObject.Find ("Canvas/battleui/skill/noBoss").SetActive (false);
 				//特殊宝箱
 				if (PlayerPrefs.GetInt ("mini_SpecialBox",-1) != -1) {
-					int ty = (int)levelHardType;
 					GameObject boxprefab = Resources.Load("mini/box") as GameObject;
-					GameObject obj2 = GameObject.Instantiate(boxprefab,villager2.transform) as GameObject;
+					GameObject obj2 = GameObject.Instantiate(boxprefab,villager2.transform);
 					obj2.transform.localPosition = Vector2.zero;
 					obj2.transform.SetParent (transform.parent);
 					obj2.transform.position = new Vector3(92f, 0f, 0f);
@@ -928,7 +926,7 @@ public class GameManager : MonoBehaviour
 				}
 				// Pet 1's model is raised 0.8 units; every other pet sits at the origin of its
 				// holder.
-				GameObject petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), relivePet.transform) as GameObject;
+				GameObject petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), relivePet.transform);
 				if(PlayerPrefs.GetInt("mini_pet", -1) == 1) {
 					petobj.transform.localPosition = new Vector3(0, 0.8f, 0);
 				}
@@ -1402,11 +1400,11 @@ public class GameManager : MonoBehaviour
 					// Two different items are drawn: the first is picked from three, then removed,
 					// and the second is picked from the two left.
 					List<int> list1 = new List<int>(){1,2,3};
-					int a = UnityEngine.Random.Range(1,4);
-					arr.Add (list1[a-1]);
-					list1.RemoveAt (a-1);
-					int c = UnityEngine.Random.Range(1,3);
-					arr.Add (list1[c-1]);
+					int firstPick = UnityEngine.Random.Range(1,4);
+					arr.Add (list1[firstPick-1]);
+					list1.RemoveAt (firstPick-1);
+					int secondPick = UnityEngine.Random.Range(1,3);
+					arr.Add (list1[secondPick-1]);
 				} else {
 					arr = new List<int>{1,2,3};
 				}
@@ -1439,15 +1437,15 @@ public class GameManager : MonoBehaviour
 						GameObject prefab = Resources.Load("mini/bomb") as GameObject;
 						// Bomb, freeze bomb and protect drop 1, 2 and 3 units to the right of the
 						// box.
-						GameObject obj = (GameObject)Instantiate(prefab, new Vector3(boxpos.x + 1, boxpos.y, 0), prefab.transform.rotation);
+						GameObject obj = Instantiate(prefab, new Vector3(boxpos.x + 1, boxpos.y, 0), prefab.transform.rotation);
 						GameManager.GetInstance().itemlist.Add(obj);
 					}else if(arr[i]==2){
 						GameObject prefab = Resources.Load("mini/freezeBomb") as GameObject;
-						GameObject obj = (GameObject)Instantiate(prefab, new Vector3(boxpos.x + 2, boxpos.y, 0), prefab.transform.rotation);
+						GameObject obj = Instantiate(prefab, new Vector3(boxpos.x + 2, boxpos.y, 0), prefab.transform.rotation);
 						GameManager.GetInstance().itemlist.Add(obj);
 					}else if(arr[i]==3){
 						GameObject prefab = Resources.Load("mini/protect") as GameObject;
-						GameObject obj = (GameObject)Instantiate(prefab, new Vector3(boxpos.x + 3, boxpos.y, 0), prefab.transform.rotation);
+						GameObject obj = Instantiate(prefab, new Vector3(boxpos.x + 3, boxpos.y, 0), prefab.transform.rotation);
 						GameManager.GetInstance().itemlist.Add(obj);
 					}
 				}
@@ -1547,7 +1545,7 @@ public class GameManager : MonoBehaviour
 			float[] lasthppercent = new float[3];
 			for(int i = 0; i < playerlist.Count; i++) {
 				if(playerlist[i].gameObject.activeSelf && playerlist[i].attribute.hp > 0) {
-					lasthppercent[i] = (float)playerlist[i].attribute.hp / (float)playerlist[i].attribute.maxhp;
+					lasthppercent[i] = (float)playerlist[i].attribute.hp / playerlist[i].attribute.maxhp;
 				}
 			}
 			for(int i = 0; i < playerlist.Count; i++) {
@@ -1571,7 +1569,7 @@ public class GameManager : MonoBehaviour
 		{
 			Destroy(pet.animator.gameObject);
 		}
-		GameObject petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), pet.transform) as GameObject;
+		GameObject petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), pet.transform);
 		if(PlayerPrefs.GetInt("mini_pet", -1) == 1) {
 			petobj.transform.localPosition = new Vector3(0, 0.8f, 0);
 		}
@@ -1628,7 +1626,7 @@ public class GameManager : MonoBehaviour
 			{
 				Destroy(relivePet.animator.gameObject);
 			}
-			petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), relivePet.transform) as GameObject;
+			petobj = Instantiate(Resources.Load<GameObject>("mini/pet/pet" + PlayerPrefs.GetInt("mini_pet", -1)), relivePet.transform);
 			if(PlayerPrefs.GetInt("mini_pet", -1) == 1) {
 				petobj.transform.localPosition = new Vector3(0, 0.8f, 0);
 			}
@@ -1699,12 +1697,12 @@ public class GameManager : MonoBehaviour
 	void Bomb()
 	{
 		AudioManager.Instance.PlayEffectMusic ("bomb", 0f, 1f);
-		int att = 2*this.att.Dequeue();
+		int damage = 2*bombAttackQueue.Dequeue();
 		foreach(Monster monster in Battle.GetInstance().monsterlist)
 		{
 			if(monster.attribute.hp > 0)
 			{
-				monster.LoseHp(att, playerlist[0].attribute.skilllist[0], 0, 1f, null, true, true);
+				monster.LoseHp(damage, playerlist[0].attribute.skilllist[0], 0, 1f, null, true, true);
 			}
 		}
 	}
@@ -1723,7 +1721,7 @@ public class GameManager : MonoBehaviour
 			}
 			// The attack is queued at the moment of use, so bombs used close together each keep
 			// their own damage.
-			att.Enqueue(attack);
+			bombAttackQueue.Enqueue(attack);
 			// The bomb effect spawns only when 1 to 3 monsters are in battle. The damage still
 			// applies either way.
 			switch(Battle.GetInstance().monsterlist.Count) {

@@ -140,26 +140,26 @@ namespace minifight
 
         public void RefreshNewTask()
         {
-            int i = 0;
+            int newType = 0;
             if (PlayerPrefs.GetInt("first_Task", 0) == 0)
             {
                 PlayerPrefs.SetInt("first_Task", 1);
                 // The very first task is always the boss task.
-                i = (int)TaskType.BossOne;
+                newType = (int)TaskType.BossOne;
             }
             else
             {
                 // Range(0, 99) gives 0..98, so % 3 is close to even over the three types.
-                i = UnityEngine.Random.Range(0, 99) % 3;
+                newType = UnityEngine.Random.Range(0, 99) % 3;
             }
-            type = i;
+            type = newType;
             if (type == (int)TaskType.Level)
             {
                 // The target is two floors past the current level, e.g. floor50 1 and floor 3 give
                 // level 55.
                 PlayerPrefs.SetInt("mini_task_level", GameManager.GetInstance().savedata.floor50 * 50 + GameManager.GetInstance().savedata.floor + 2);
             }
-            PlayerPrefs.SetInt("mini_task_type", i);
+            PlayerPrefs.SetInt("mini_task_type", newType);
             PlayerPrefs.Save();
             Refresh();
             gold.gameObject.SetActive(true);
@@ -244,7 +244,7 @@ namespace minifight
             mySequence.AppendCallback(() =>
             {
                 GameObject obj = Resources.Load("mini/fx/eatcoin") as GameObject;
-                GameObject itemFly = GameObject.Instantiate(obj) as GameObject;
+                GameObject itemFly = GameObject.Instantiate(obj);
                 itemFly.transform.parent = GameObject.Find("FlyMoneyFather").transform;
                 itemFly.transform.position = flyMoney.position;
                 itemFly.transform.localPosition = new Vector3(itemFly.transform.localPosition.x, itemFly.transform.localPosition.y, 0f);
@@ -272,7 +272,7 @@ namespace minifight
             int tempGold = PlayerPrefs.GetInt("mini_addtionGold");
             PlayerPrefs.SetInt("mini_addtionGold", 0);
             gold.gameObject.SetActive(false);
-            flyMoney = ((GameObject)Instantiate(moneyPrefab, GameObject.Find("FlyMoneyFather").transform)).GetComponent<RectTransform>();
+            flyMoney = Instantiate(moneyPrefab, GameObject.Find("FlyMoneyFather").transform).GetComponent<RectTransform>();
             // Appears just above its end point and settles there while doubling in size.
             flyMoney.anchoredPosition3D = new Vector3(-354f, 207f, 10f);
             flyMoney.localScale = Vector3.one;
