@@ -129,8 +129,8 @@ namespace minifight
 					break;
 				}
 
-				var a = Resources.Load("mini/Player" + heroID) as GameObject;
-				normalHero = Object.Instantiate(a, transform.FindChild("before/Normal")) as GameObject;
+				var heroPrefab = Resources.Load("mini/Player" + heroID) as GameObject;
+				normalHero = Object.Instantiate(heroPrefab, transform.FindChild("before/Normal"));
 				normalHero.transform.localPosition = new Vector3(0f, 6, -295f);
 				normalHero.transform.localScale = Vector3.one * 75f;
 				normalHero.transform.localRotation = Quaternion.Euler(new Vector3(0, 168,0));
@@ -139,7 +139,7 @@ namespace minifight
 				Object.Destroy(normalHero.GetComponent<Player>());
 				// Unscaled time keeps the previews animating while Time.timeScale is 0.
 				normalHero.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
-				awakeHero = Object.Instantiate(a, transform.FindChild("after/Awake")) as GameObject;
+				awakeHero = Object.Instantiate(heroPrefab, transform.FindChild("after/Awake"));
 				awakeHero.transform.localPosition = new Vector3(0f, 6, -295f);
 				awakeHero.transform.localScale = Vector3.one * 75f;
 				awakeHero.transform.localRotation = Quaternion.Euler(new Vector3(0, 168,0));

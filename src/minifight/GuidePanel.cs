@@ -240,37 +240,36 @@ namespace minifight
 			// A negative X scale mirrors the speech bubble as it pops in.
 			transform.FindChild("guide/guideBg").DOScale(new Vector3(-1f, 1f, 1f), 0.5f);
 			yield return new WaitForSeconds(0.6f);
-			bool coloPre = false;
-			bool color = false;
+			bool inColorSpan = false;
+			bool inTag = false;
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
-			char[] array = typer;
-			foreach (char temp in array)
+			foreach (char ch in typer)
 			{
 				// Text from '<' to '>' is a rich-text tag and is copied at once without a pause.
-				// Each tag flips coloPre, so an opening tag turns it on and the closing tag turns
-				// it off.
-				if (temp.Equals('<') || color)
+				// Each tag flips inColorSpan, so an opening tag turns it on and the closing tag
+				// turns it off.
+				if (ch.Equals('<') || inTag)
 				{
-					color = true;
-					if (!color)
+					inTag = true;
+					if (!inTag)
 					{
 						continue;
 					}
-					if (!temp.Equals('>'))
+					if (!ch.Equals('>'))
 					{
-						builder.Append(temp);
+						builder.Append(ch);
 						continue;
 					}
-					builder.Append(temp);
-					color = false;
-					coloPre = !coloPre;
+					builder.Append(ch);
+					inTag = false;
+					inColorSpan = !inColorSpan;
 				}
 				else
 				{
-					builder.Append(temp);
+					builder.Append(ch);
 					// Inside a colour span a "</color>" is appended to the text shown, so the
 					// partly typed string always has balanced tags.
-					if (coloPre)
+					if (inColorSpan)
 					{
 						Des.text = builder + "</color>";
 					}

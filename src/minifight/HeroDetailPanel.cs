@@ -86,8 +86,8 @@ namespace minifight
 		{
 			if (!heroinit)
 			{
-				Object original = Resources.Load("mini/Player" + id) as GameObject;
-				heroinit = (GameObject)Object.Instantiate(original, transform);
+				GameObject original = Resources.Load("mini/Player" + id) as GameObject;
+				heroinit = Object.Instantiate(original, transform);
 				heroinit.transform.localPosition = new Vector3(-300f, -11f, -295f);
 				heroinit.transform.localScale = Vector3.one * 90f;
 				heroinit.transform.localRotation = Quaternion.Euler(new Vector3(0f, 168f, 0f));
@@ -101,11 +101,11 @@ namespace minifight
 				attribute = GameManager.GetInstance().playerlist[id - 1].attribute;
 				heroui.Refresh(attribute);
 			}
-			else if ((bool)heroinit && id != playerid)
+			else if (heroinit && id != playerid)
 			{
 				Object.Destroy(heroinit);
-				Object original2 = Resources.Load("mini/Player" + id) as GameObject;
-				heroinit = (GameObject)Object.Instantiate(original2, transform);
+				GameObject original = Resources.Load("mini/Player" + id) as GameObject;
+				heroinit = Object.Instantiate(original, transform);
 				heroinit.transform.localPosition = new Vector3(-300f, -11f, -295f);
 				heroinit.transform.localScale = Vector3.one * 90f;
 				heroinit.transform.localRotation = Quaternion.Euler(new Vector3(0f, 168f, 0f));
@@ -130,20 +130,20 @@ namespace minifight
 
 		public void updatePag()
 		{
-			GameObject gameObject = null;
+			GameObject pagePanel = null;
 			switch (pagType)
 			{
 			case 1:
 				TitleText.text = "英雄技能";
 				skillpanelobj.SetActive(true);
 				attributeshoppanelobj.SetActive(false);
-				gameObject = skillpanelobj;
+				pagePanel = skillpanelobj;
 				break;
 			case 2:
 				TitleText.text = "属性提升";
 				skillpanelobj.SetActive(false);
 				attributeshoppanelobj.SetActive(true);
-				gameObject = attributeshoppanelobj;
+				pagePanel = attributeshoppanelobj;
 				break;
 			}
 			List<TVBtn> list = new List<TVBtn>();
@@ -151,32 +151,32 @@ namespace minifight
 			{
 				for (int i = 0; i < 3; i++)
 				{
-					TVBtn component = gameObject.transform.FindChild("Skill" + (i + 1) + "/Button").GetComponent<TVBtn>();
-					if (component != null)
+					TVBtn button = pagePanel.transform.FindChild("Skill" + (i + 1) + "/Button").GetComponent<TVBtn>();
+					if (button != null)
 					{
-						list.Add(component);
+						list.Add(button);
 					}
 				}
 			}
 			else if (pagType == 2)
 			{
-				foreach (Transform item in gameObject.transform)
+				foreach (Transform item in pagePanel.transform)
 				{
-					TVBtn componentInChildren = item.GetComponentInChildren<TVBtn>();
-					if (componentInChildren != null)
+					TVBtn button = item.GetComponentInChildren<TVBtn>();
+					if (button != null)
 					{
-						list.Add(componentInChildren);
+						list.Add(button);
 					}
 				}
 			}
-			TVBtn[] array = new TVBtn[list.Count];
+			TVBtn[] buttons = new TVBtn[list.Count];
 			for (int j = 0; j < list.Count; j++)
 			{
-				array[j] = list[j];
+				buttons[j] = list[j];
 			}
 			// The button table is rebuilt from the page now shown, so keyboard focus only moves
 			// between visible buttons.
-			thiscontroluitv.refreshButtonsTable(array, array.Length, 1, 3);
+			thiscontroluitv.refreshButtonsTable(buttons, buttons.Length, 1, 3);
 		}
 
 		public void RefreshAttributeShop(int id)
@@ -207,10 +207,9 @@ namespace minifight
 			{
 				HeroPanel.GetInstance().RecoverControl();
 				GuidePanel.GetInstance().ShowGuideNotice("购买属性可以提升能力，属性有<color=#20A801>生命力</color>、<color=#D00101>攻击力</color>、<color=#0095B0>防御力</color>，本次引导免费！", 2, false, ChangeMask, false, true);
-				TVBtn[] buttons = HeroPanel.GetInstance().transform.GetComponent<ControlUITV>().buttons;
-				foreach (TVBtn tVBtn in buttons)
+				foreach (TVBtn btn in HeroPanel.GetInstance().transform.GetComponent<ControlUITV>().buttons)
 				{
-					tVBtn.canchoose = true;
+					btn.canchoose = true;
 				}
 			}
 		}
@@ -222,11 +221,11 @@ namespace minifight
 
 		public void Refresh(int id, bool cantControl = false, bool jump = false)
 		{
-			ControlUITV component = transform.GetComponent<ControlUITV>();
+			ControlUITV control = transform.GetComponent<ControlUITV>();
 			int btnIndex = 0;
 			if (!cantControl)
 			{
-				btnIndex = component.nowBtn.btnIndex;
+				btnIndex = control.nowBtn.btnIndex;
 			}
 			// The focused button goes back to slot 1 the first time the screen opens and whenever
 			// the hero changes.
@@ -268,8 +267,8 @@ namespace minifight
 			// two.
 			if (cantControl)
 			{
-				component.buttons[0].canchoose = false;
-				component.buttons[2].canchoose = false;
+				control.buttons[0].canchoose = false;
+				control.buttons[2].canchoose = false;
 				skillui[0].transform.FindChild("mask").gameObject.SetActive(true);
 				skillui[2].transform.FindChild("mask").gameObject.SetActive(true);
 				skillui[1].transform.FindChild("lv").GetComponent<Text>().text = "<color=green>请学习此技能</color>";
@@ -277,8 +276,8 @@ namespace minifight
 			}
 			skillui[0].transform.FindChild("mask").gameObject.SetActive(false);
 			skillui[2].transform.FindChild("mask").gameObject.SetActive(false);
-			component.buttons[0].canchoose = true;
-			component.buttons[2].canchoose = true;
+			control.buttons[0].canchoose = true;
+			control.buttons[2].canchoose = true;
 			// Level 20 is the cap. If the focused skill is maxed, focus moves to the first skill
 			// below the cap, and the chooser is hidden when every skill is maxed.
 			if (attribute.skilllvlist[btnIndex] >= 20)
@@ -288,7 +287,7 @@ namespace minifight
 					if (attribute.skilllvlist[k] < 20)
 					{
 						GameObject.Find("Canvas").transform.FindChild("choose").gameObject.SetActive(true);
-						component.ChangeChooseBtn(k);
+						control.ChangeChooseBtn(k);
 						return;
 					}
 					if (k != btnIndex)
@@ -301,7 +300,7 @@ namespace minifight
 			else
 			{
 				GameObject.Find("Canvas").transform.FindChild("choose").gameObject.SetActive(true);
-				component.ChangeChooseBtn(btnIndex);
+				control.ChangeChooseBtn(btnIndex);
 			}
 		}
 
@@ -317,15 +316,15 @@ namespace minifight
 
 		public void UpdateSkillLv(int id)
 		{
-			int maxhp = attribute.maxhp;
+			int oldMaxhp = attribute.maxhp;
 			attribute.skilllvlist[id]++;
 			player.RefreshAttribute();
-			int maxhp2 = attribute.maxhp;
+			int newMaxhp = attribute.maxhp;
 			// When the upgrade raises max HP, current HP rises by the same amount unless the hero
 			// is dead. For example, 100/120 going to a max of 150 gives 130/150.
-			if (maxhp2 - maxhp > 0 && attribute.hp > 0)
+			if (newMaxhp - oldMaxhp > 0 && attribute.hp > 0)
 			{
-				attribute.hp += maxhp2 - maxhp;
+				attribute.hp += newMaxhp - oldMaxhp;
 			}
 			GameManager.GetInstance().savedata.UpdateHeroSave(attribute);
 			GameManager.GetInstance().savedata.SavePlayer();

@@ -99,8 +99,7 @@ namespace minifight
         {
             SQLiteDB db = new SQLiteDB();
 
-            string url = string.Empty;
-            url = Path.Combine(Application.streamingAssetsPath, filename);
+            string url = Path.Combine(Application.streamingAssetsPath, filename);
             WWW www = new WWW(url);
             // Busy-waits on the main thread until the file is read; the frame stalls until then.
             while (!www.isDone) { }
@@ -151,8 +150,7 @@ namespace minifight
         {
             // The name is a random first part joined to a random second part. int Random.Range
             // excludes the upper bound, so every index is valid.
-            string str = name01list[UnityEngine.Random.Range(0, name01list.Count)] + name02list[UnityEngine.Random.Range(0, name02list.Count)];
-            input.text = str;
+            input.text = name01list[UnityEngine.Random.Range(0, name01list.Count)] + name02list[UnityEngine.Random.Range(0, name02list.Count)];
 
 
             if (firstRandom)

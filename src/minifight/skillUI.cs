@@ -92,10 +92,9 @@ namespace minifight
 			NoticePanel.GetInstance().Refresh("解锁成功", "恭喜解锁" + skillinfo.name + "!", false, GuideClose);
 			AudioManager.Instance.PlayEffectMusic("right");
 			icon.color = Color.white;
-			TVBtn[] buttons = HeroDetailPanel.GetInstance().transform.GetComponent<ControlUITV>().buttons;
-			foreach (TVBtn tVBtn in buttons)
+			foreach (TVBtn btn in HeroDetailPanel.GetInstance().transform.GetComponent<ControlUITV>().buttons)
 			{
-				tVBtn.canchoose = true;
+				btn.canchoose = true;
 			}
 			GameManager.GetInstance().GuideIndex = 7;
 			PlayerPrefs.SetInt("mini_new_guide", 7);
