@@ -100,7 +100,7 @@ namespace minifight
         /// </summary>
         void openbox()
         {
-            int num = 5;
+            int drawCount = 5;
          
             List<EquipInfo> equiplist = GameManager.GetInstance().localdata.GetEquipListInfoByQuality(4);
 
@@ -124,11 +124,11 @@ namespace minifight
             List<EquipSave> getlist = new List<EquipSave>();
           // Five draws with replacement. A repeat of an owned item raises its level instead of
           // adding it again.
-          for (int i=0;i<num;i++)
+          for (int i=0;i<drawCount;i++)
             {
                 int random = UnityEngine.Random.Range(0, equiplist.Count);
                 int itemid = equiplist[random].id;
-                EquipSave temp = null;
+                EquipSave drawnSave = null;
                 if (itemid>0 && GameManager.GetInstance().localdata.GetEquipInfo(itemid) != null)
                 {
                     if (GameManager.GetInstance().savedata.GetEquipSave(itemid) == null)
@@ -149,15 +149,15 @@ namespace minifight
                         }
                      
                     }
-                    temp = GameManager.GetInstance().savedata.GetEquipSave(itemid);
+                    drawnSave = GameManager.GetInstance().savedata.GetEquipSave(itemid);
                 }
                
-                if (temp != null)
+                if (drawnSave != null)
                 {
                     // Copies id and lv at this moment, so each entry records the level that draw
                     // produced.
                     EquipSave newsave =new EquipSave();
-                    newsave.Init(temp.id,temp.lv);
+                    newsave.Init(drawnSave.id,drawnSave.lv);
                     getlist.Add(newsave);
                 }
             }

@@ -97,7 +97,7 @@ namespace minifight
                     break;
             }
             transform.FindChild("attribute/expslider/exp").GetComponent<Text>().text = GameManager.GetInstance().savedata.GetPetSave(petIndex).exp + "/" + maxExp;
-            transform.FindChild("attribute/expslider").GetComponent<Slider>().value = ((float)GameManager.GetInstance().savedata.GetPetSave(petIndex).exp) / ((float)maxExp);
+            transform.FindChild("attribute/expslider").GetComponent<Slider>().value = ((float)GameManager.GetInstance().savedata.GetPetSave(petIndex).exp) / maxExp;
         }
         void Close()
         {

@@ -103,7 +103,7 @@ namespace minifight
                     animator.SetBool("Run", false);
                 }
                 // The ratio is computed in float; maxhp of 0 would make it infinite or NaN.
-                hpui.Refresh((float)attribute.hp/(float)attribute.maxhp);
+                hpui.Refresh((float)attribute.hp/attribute.maxhp);
                 attackCounting += Time.deltaTime;
                 attackCountingSelf += Time.deltaTime;
                 beAttackedCountingSelf += Time.deltaTime;
@@ -472,9 +472,9 @@ namespace minifight
             // Percent bonuses from the pet apply only to level-based stats, before flat gear and
             // skill bonuses are added, so flat additions are never scaled. Each is floored, so 7%
             // of 40 def adds 2.
-            attribute.att += Mathf.FloorToInt((float)attribute.att*addAttPer/100f);
-            attribute.def += Mathf.FloorToInt((float)attribute.def * addDefPer / 100f);
-            attribute.maxhp += Mathf.FloorToInt((float)attribute.maxhp * addLifePer / 100f);
+            attribute.att += Mathf.FloorToInt(attribute.att*addAttPer/100f);
+            attribute.def += Mathf.FloorToInt(attribute.def * addDefPer / 100f);
+            attribute.maxhp += Mathf.FloorToInt(attribute.maxhp * addLifePer / 100f);
             attribute.skillAddPer += addSkillPer;
             // Flat bonuses from gear and passive skills are added after the percentages.
             attribute.att += AddAtt;
@@ -1284,13 +1284,13 @@ namespace minifight
                         {
                             if (GameManager.GetInstance().playerlist[i].gameObject.activeSelf && GameManager.GetInstance().playerlist[i].attribute.hp > 0)
                             {
-                                float re = attribute.att * skillinfo.GetAttByLV(attribute.skilllvlist[animid - 1]) / 100f;
+                                float healValue = attribute.att * skillinfo.GetAttByLV(attribute.skilllvlist[animid - 1]) / 100f;
                                 if (animid == 2)
                                 {
-                                    re = AddSkillPer(re);
+                                    healValue = AddSkillPer(healValue);
                                 }
-                                int recover = Mathf.FloorToInt(re);
-                                GameManager.GetInstance().playerlist[i].RecoverHp(recover, 0f, true);
+                                int healAmount = Mathf.FloorToInt(healValue);
+                                GameManager.GetInstance().playerlist[i].RecoverHp(healAmount, 0f, true);
                             }
                         }
                         break;
@@ -1311,8 +1311,7 @@ namespace minifight
             for (int i = 0; i < heroinfo.skilllist.Count; i++)
             {
                 SkillInfo skill = GameManager.GetInstance().localdata.GetSkillInfo(heroinfo.skilllist[i]);
-                SkillType t = skill.type;
-                if (t == SkillType.DEF02)
+                if (skill.type == SkillType.DEF02)
                 {
                     if (UnityEngine.Random.Range(0, 100)<50)
                     {
@@ -1334,8 +1333,7 @@ namespace minifight
             for (int i = 0; i < heroinfo.skilllist.Count; i++)
             {
                 SkillInfo skill = GameManager.GetInstance().localdata.GetSkillInfo(heroinfo.skilllist[i]);
-                SkillType t = skill.type;
-                if (t == SkillType.CRITAL)
+                if (skill.type == SkillType.CRITAL)
                 {
                     if (UnityEngine.Random.Range(0, 100) < 50)
                     {

@@ -175,20 +175,20 @@ namespace minifight
                     if (GameManager.GetInstance().canBattle == false)
                     {
                         // The camera sits ahead of the hero: 1 unit normally, 2.2 in a boss fight.
-                        // Example: hero at x = 50 gives a = 51 or 52.2.
-                        float a = target.transform.position.x+(GameManager.GetInstance().bossFight?2.2f:1f);
+                        // Example: hero at x = 50 gives targetX = 51 or 52.2.
+                        float targetX = target.transform.position.x+(GameManager.GetInstance().bossFight?2.2f:1f);
                         //不超过本关固定的右侧终点.
-                        if (a > 94.5&&scene==1)
+                        if (targetX > 94.5&&scene==1)
                         {
-                            a = 94.5f;
+                            targetX = 94.5f;
                         }
                         // Every scene is capped at x = 100. Scene 1 was already capped at 94.5
                         // above.
-                        if (a > 100)
+                        if (targetX > 100)
                         {
-                            a = 100;
+                            targetX = 100;
                         }
-                        Vector3 pos = new Vector3(a, battlestart ? 2.6f : 3.6f, battlestart ? -8.1f : -9.4f);
+                        Vector3 pos = new Vector3(targetX, battlestart ? 2.6f : 3.6f, battlestart ? -8.1f : -9.4f);
                         // In a boss fight the camera only moves right, never back. Otherwise it
                         // eases both ways at a rate of deltaTime*5 per frame.
                         if (pos.x > transform.position.x||GameManager.GetInstance().bossFight==false)
@@ -201,9 +201,8 @@ namespace minifight
                 {
                     // In defense levels the height and depth stay fixed whether or not battlestart
                     // is set.
-                    Vector3 pos = Vector3.zero;
-                    float a = target.position.x + (GameManager.GetInstance().bossFight ? 2.2f : 1f);
-                    pos = new Vector3(a, 3.6f, -9.4f);
+                    float targetX = target.position.x + (GameManager.GetInstance().bossFight ? 2.2f : 1f);
+                    Vector3 pos = new Vector3(targetX, 3.6f, -9.4f);
 
                     if (GameManager.GetInstance().canBattle == false)
                     {

@@ -51,10 +51,10 @@ namespace minifight
         /// </summary>
         private EquipInfo info;
 
-        public void Init(int a,int b)
+        public void Init(int equipId,int level)
         {
-            id = a;
-            lv = b;
+            id = equipId;
+            lv = level;
             // The info is looked up once, here. GetInfo and GetAddValue need Init called first.
             info = GameManager.GetInstance().localdata.GetEquipInfo(id);
         }
@@ -75,8 +75,7 @@ namespace minifight
         public float GetAddValue()
         {
             // Throws if no equip info was found for this id.
-            float per = GetInfo().GetAddValueForLv(lv);
-            return per;
+            return GetInfo().GetAddValueForLv(lv);
         }
     }
 

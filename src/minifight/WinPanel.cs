@@ -53,8 +53,7 @@ namespace minifight
             UIControl.GetInstance().ChooseBtn(null);
             for (int i = 0; i < herolist.Count; i++)
             {
-                int j = i + 1;
-                HeroSave save = GameManager.GetInstance().savedata.GetHeroSave(j);
+                HeroSave save = GameManager.GetInstance().savedata.GetHeroSave(i + 1);
                 if (save != null)
                 {
                     addExpNum++;
@@ -93,7 +92,7 @@ namespace minifight
                 UnityEngine.Object.Destroy(petFather.GetChild(0).gameObject);
             }
             oldPetIndex = petIndex;
-            GameObject pet = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("mini/pet/pet" + (petIndex - 1)),petFather);
+            GameObject pet = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("mini/pet/pet" + (petIndex - 1)),petFather);
             pet.transform.localPosition = UnityEngine.Vector3.zero;
             if(petIndex==4)
                 pet.transform.localScale = new UnityEngine.Vector3(60,60,60);
@@ -163,8 +162,8 @@ namespace minifight
                         case 5: maxexp = 300; break;
                     }
 
-                    UnityEngine.Object obj = Resources.Load("mini/fx/lvup") as UnityEngine.GameObject;
-                    GameObject init = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(obj, petFather.parent);
+                    GameObject obj = Resources.Load("mini/fx/lvup") as UnityEngine.GameObject;
+                    GameObject init = UnityEngine.Object.Instantiate(obj, petFather.parent);
                     init.transform.localPosition = new Vector3(0, 0,-400);//距离屏幕距离
                     init.transform.localScale = Vector3.one;
                 }

@@ -290,19 +290,19 @@ namespace minifight
 
             mySequence.InsertCallback(2f, () =>
             {
-                GameObject g1 = Textuplv;
+                GameObject headerText = Textuplv;
                 if (!islvup)
                 {
-                    g1 = Textget;
+                    headerText = Textget;
                 }
-                g1.SetActive(true);
-                var tt = g1.transform;
-                tt.DOScale(new Vector3(1.5f, 1.5f, 1f), 0.3f).OnComplete(() =>
+                headerText.SetActive(true);
+                var headerTransform = headerText.transform;
+                headerTransform.DOScale(new Vector3(1.5f, 1.5f, 1f), 0.3f).OnComplete(() =>
                 {
-                    tt.DOScale(new Vector3(1f, 1f, 1f), 0.6f).OnComplete(() =>
+                    headerTransform.DOScale(new Vector3(1f, 1f, 1f), 0.6f).OnComplete(() =>
                     {
                         // Endless pulse with id 115 so ResetUi can stop it.
-                        tt.DOScale(new Vector3(1.1f, 1.1f, 1f), 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetId(115);
+                        headerTransform.DOScale(new Vector3(1.1f, 1.1f, 1f), 0.5f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetId(115);
                     });
                 });
             });
@@ -311,8 +311,8 @@ namespace minifight
                 if (islvup)
                 {
                     uplvaction.transform.FindChild("Text_3").gameObject.SetActive(true);
-                    var v1 = Imageup.transform.localPosition;
-                    Imageup.transform.DOLocalMove(new Vector3(v1.x, v1.y + 15, v1.z), 0.8f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetId(113);
+                    var imageUpPos = Imageup.transform.localPosition;
+                    Imageup.transform.DOLocalMove(new Vector3(imageUpPos.x, imageUpPos.y + 15, imageUpPos.z), 0.8f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear).SetId(113);
                     uplvaction.transform.FindChild("Text_3").transform.DOScale(new Vector3(1.5f, 1.5f, 1), 0.3f).OnComplete(() =>
                     {
                         uplvaction.transform.FindChild("Text_3").transform.DOScale(new Vector3(1, 1, 1f), 0.8f);
@@ -378,11 +378,11 @@ namespace minifight
                 }
                 else
                 {
-                    EquipSave oldequipsave = new EquipSave();
+                    EquipSave nextequipsave = new EquipSave();
                     // Level-by-level chain: a fresh EquipSave one level higher is built for each
                     // step, and Refresh plays it as one level gained.
-                    oldequipsave.Init(equipsave.id, equipsave.lv + 1);
-                    equipsave = oldequipsave;
+                    nextequipsave.Init(equipsave.id, equipsave.lv + 1);
+                    equipsave = nextequipsave;
                     Refresh(equipsave);
                 }
             }

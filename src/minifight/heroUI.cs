@@ -73,7 +73,7 @@ namespace minifight
                 {
                     // The 0.05 offset keeps a sliver of bar visible at 0 HP, e.g. 0/100 gives 0.05
                     // and full HP gives 1.05.
-                    hpslider.value = (float)attribute.HP / (float)attribute.maxhp+0.05f;
+                    hpslider.value = (float)attribute.HP / attribute.maxhp+0.05f;
                     hpText.text = string.Empty + attribute.HP;
                 }
                 else
@@ -88,29 +88,29 @@ namespace minifight
                 lvText.text = "等级" + attribute.lv;
                 // Levels above 5 need 200 more per level, e.g. level 7 needs (7-5)*200+150 = 550;
                 // levels 1 to 5 use the fixed table below.
-                int n=(attribute.lv - 5) * 200 + 150;
+                int maxExp=(attribute.lv - 5) * 200 + 150;
                 switch (attribute.lv)
                 {
                     case 1:
-                        n = 25;
+                        maxExp = 25;
                         break;
                     case 2:
-                        n = 50;
+                        maxExp = 50;
                         break;
                     case 3:
-                        n = 75;
+                        maxExp = 75;
                         break;
                     case 4:
-                        n = 100;
+                        maxExp = 100;
                         break;
                     case 5:
-                        n = 150;
+                        maxExp = 150;
                         break;
                 }
                 // The 0.09 offset keeps the exp bar slightly filled at 0 exp; together with the
                 // 1.05 maximum the bar reads as nearly full near the threshold.
-                expslider.value = (float)attribute.exp / (float)n+0.09f;
-                expText.text = attribute.exp + "/" + n;
+                expslider.value = (float)attribute.exp / maxExp+0.09f;
+                expText.text = attribute.exp + "/" + maxExp;
             }
             else
             {
