@@ -12,12 +12,12 @@ namespace minifight
 		public Sprite buttonOn;
 		public Sprite buttonOff;
 		private float timer = 0;
-		private bool flag;
+		private bool showingOff;
 		void OnEnable () 
 		{
 			timer = 0;
 			GetComponent<Image>().sprite = buttonOn;
-			flag = false;
+			showingOff = false;
 		}
 		
 		void Update ()
@@ -26,14 +26,14 @@ namespace minifight
 			if(timer > 0.3f)
 			{
 				timer = 0;	
-				if(flag)
+				if(showingOff)
 				{
 					GetComponent<Image>().sprite = buttonOn;
 				}else
 				{
 					GetComponent<Image>().sprite = buttonOff;
 				}
-				flag = !flag;
+				showingOff = !showingOff;
 			}
 		}
 	}

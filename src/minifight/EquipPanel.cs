@@ -64,7 +64,7 @@ namespace minifight
             paneluitv.isGetOldBut = true;
 
             //创建列表
-            int temp = 0;
+            int iconIndex = 0;
 
             int startx = -369;
             int starty = 15;
@@ -72,29 +72,29 @@ namespace minifight
 
             foreach (Transform t1 in ListUIobj.transform)
             {
-                temp++;
-                int x = temp % 6;
-                int line = temp / 6;
+                iconIndex++;
+                int x = iconIndex % 6;
+                int line = iconIndex / 6;
                 int x1 = x == 0 ? 6 : x;
                 int y1 = x == 0 ? line : line + 1;
                 t1.localPosition = new Vector3(startx + 105 * (x1 - 1), starty - 105 * (y1 - 1), 0);
-                t1.gameObject.name = "equipIcon_" + temp;
+                t1.gameObject.name = "equipIcon_" + iconIndex;
                 TVBtn btn1 = t1.gameObject.GetComponent<TVBtn>();
-                btn1.SetBtnIndex(x1 - 1, y1 - 1, temp);
+                btn1.SetBtnIndex(x1 - 1, y1 - 1, iconIndex);
 
 
                 EquipIcon icon1 = new EquipIcon();
-                icon1.Init(t1, temp);
+                icon1.Init(t1, iconIndex);
                 icon1.setTvOnchooseAction(onchooseicon);
 
                 equipiconlist.Add(icon1);
             }
 
 
-            TVBtn[] buts = new TVBtn[temp];
-            for (int t2 = 0; t2 < equipiconlist.Count; t2++)
+            TVBtn[] buts = new TVBtn[iconIndex];
+            for (int i = 0; i < equipiconlist.Count; i++)
             {
-                buts[t2] = equipiconlist[t2].transform.GetComponent<TVBtn>();
+                buts[i] = equipiconlist[i].transform.GetComponent<TVBtn>();
             }
 
             listuitv.refreshButtonsTable(buts, buts.Length, 6);
@@ -229,7 +229,7 @@ namespace minifight
                     shuxininfoobj.transform.FindChild("not").gameObject.SetActive(false);
                     shuxininfoobj.transform.FindChild("howgetdes").gameObject.SetActive(false);
                     shuxininfoobj.transform.FindChild("des").gameObject.SetActive(true);
-                    string str = string.Empty;
+                    string str;
                     if (info.AddType == Addition.Skill)
                     {
                         str = string.Format(info.des, "<color=#10B911FF>" + save.GetAddValue() + "%</color>").ToString();

@@ -29,9 +29,9 @@ namespace minifight
             {
                 if (UIControl.GetInstance().transform != null)
                 {
-                    var a = UIControl.GetInstance().WorldToUIPoint(transform);
-                    a = new Vector3(a.x + 0.8f,a.y +  1.8f,a.z);
-                    mytalkobj.transform.position = a;
+                    var bubblePos = UIControl.GetInstance().WorldToUIPoint(transform);
+                    bubblePos = new Vector3(bubblePos.x + 0.8f,bubblePos.y +  1.8f,bubblePos.z);
+                    mytalkobj.transform.position = bubblePos;
                 }
             }
 		}

@@ -46,7 +46,7 @@ namespace minifight
                 // The database is opened from an in-memory copy of the bytes, so no file is
                 // written to disk.
                 sql.OpenStream("stream2", stream);
-                SQLiteQuery query = null;
+                SQLiteQuery query;
                 // When itempay is set, the tables with the "2" suffix are read in place of the
                 // plain ones. This applies to Hero, Skill, Monster, Equip, Tips and Floor.
                 if (GameManager.GetInstance().itempay)

@@ -488,7 +488,7 @@ namespace minifight
                     {
                         GameObject coin = Resources.Load("mini/coin") as GameObject;
 
-                        GameObject coinobj = (GameObject)GameObject.Instantiate(coin, new Vector3(this.transform.position.x, this.transform.position.y, 0), coin.transform.rotation);
+                        GameObject coinobj = GameObject.Instantiate(coin, new Vector3(this.transform.position.x, this.transform.position.y, 0), coin.transform.rotation);
                         GameManager.GetInstance().itemlist.Add(coinobj);
                     }
                     else
@@ -508,7 +508,7 @@ namespace minifight
                     {
                         GameObject gold = Resources.Load("mini/gold") as GameObject;
 
-                        GameObject goldobj = (GameObject)GameObject.Instantiate(gold, new Vector3(this.transform.position.x + UnityEngine.Random.Range(-1, 1), this.transform.position.y, this.transform.position.z / 2), gold.transform.rotation);
+                        GameObject goldobj = GameObject.Instantiate(gold, new Vector3(this.transform.position.x + UnityEngine.Random.Range(-1, 1), this.transform.position.y, this.transform.position.z / 2), gold.transform.rotation);
                         GameManager.GetInstance().itemlist.Add(goldobj);
                         // Each gold drop adds the floor's gold divided by (monster count * 3 + 4),
                         // using integer division. Example: 1000 gold and 12 monsters give 1000/40
@@ -530,33 +530,33 @@ namespace minifight
         {
             GameObject hpitem = Resources.Load("mini/hpBig") as GameObject;
 
-            GameObject hpitemobj = (GameObject)GameObject.Instantiate(hpitem, new Vector3(this.transform.position.x, this.transform.position.y, 0), hpitem.transform.rotation);
+            GameObject hpitemobj = GameObject.Instantiate(hpitem, new Vector3(this.transform.position.x, this.transform.position.y, 0), hpitem.transform.rotation);
             GameManager.GetInstance().itemlist.Add(hpitemobj);
         }
         private void Initbomb()
         {
-            GameObject hpitem = Resources.Load("mini/bomb") as GameObject;
+            GameObject item = Resources.Load("mini/bomb") as GameObject;
 
-            GameObject hpitemobj = (GameObject)GameObject.Instantiate(hpitem, new Vector3(this.transform.position.x, this.transform.position.y, 0), hpitem.transform.rotation);
-            GameManager.GetInstance().itemlist.Add(hpitemobj);
+            GameObject itemobj = GameObject.Instantiate(item, new Vector3(this.transform.position.x, this.transform.position.y, 0), item.transform.rotation);
+            GameManager.GetInstance().itemlist.Add(itemobj);
             // Counts dropped items per type under tempItemNum0 to tempItemNum2: bomb 0, freeze
             // bomb 1, protect 2.
             PlayerPrefs.SetInt("tempItemNum" + 0, PlayerPrefs.GetInt("tempItemNum" + 0, 0) + 1);
         }
         private void InitFreezeBomb()
         {
-            GameObject hpitem = Resources.Load("mini/freezeBomb") as GameObject;
+            GameObject item = Resources.Load("mini/freezeBomb") as GameObject;
 
-            GameObject hpitemobj = (GameObject)GameObject.Instantiate(hpitem, new Vector3(this.transform.position.x, this.transform.position.y, 0), hpitem.transform.rotation);
-            GameManager.GetInstance().itemlist.Add(hpitemobj);
+            GameObject itemobj = GameObject.Instantiate(item, new Vector3(this.transform.position.x, this.transform.position.y, 0), item.transform.rotation);
+            GameManager.GetInstance().itemlist.Add(itemobj);
             PlayerPrefs.SetInt("tempItemNum" + 1, PlayerPrefs.GetInt("tempItemNum" + 1, 0) + 1);
         }
         private void InitProtect()
         {
-            GameObject hpitem = Resources.Load("mini/protect") as GameObject;
+            GameObject item = Resources.Load("mini/protect") as GameObject;
 
-            GameObject hpitemobj = (GameObject)GameObject.Instantiate(hpitem, new Vector3(this.transform.position.x, this.transform.position.y, 0), hpitem.transform.rotation);
-            GameManager.GetInstance().itemlist.Add(hpitemobj);
+            GameObject itemobj = GameObject.Instantiate(item, new Vector3(this.transform.position.x, this.transform.position.y, 0), item.transform.rotation);
+            GameManager.GetInstance().itemlist.Add(itemobj);
             PlayerPrefs.SetInt("tempItemNum" + 2, PlayerPrefs.GetInt("tempItemNum" + 2, 0) + 1);
         }
         public void PlayAttack()
@@ -603,15 +603,13 @@ namespace minifight
             GetComponent<Collider>().enabled = false;
             if (info.boss == 2)
             {
-                int floor = GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50;
-
                 if (GameManager.GetInstance().levelType == LevelType.Normal)
                 {
                     // 首次击杀
                     PlayerPrefs.SetInt("mini_Boss" + (GameManager.GetInstance().savedata.floor + GameManager.GetInstance().savedata.floor50 * 50), 1);
                     //创建宝箱
                     GameObject boxitem = Resources.Load("mini/box") as GameObject;
-                    GameObject boxobj = (GameObject)Instantiate(boxitem, transform);
+                    GameObject boxobj = Instantiate(boxitem, transform);
                     boxobj.transform.localPosition = Vector2.zero;
                     boxobj.transform.SetParent(transform.parent);
 
@@ -628,7 +626,7 @@ namespace minifight
                     int rareBoxValue = ((int)GameManager.GetInstance().levelHardType);
                     //创建特殊物体
                     GameObject boxitem = Resources.Load("mini/box") as GameObject;
-                    GameObject boxobj = (GameObject)Instantiate(boxitem, transform);
+                    GameObject boxobj = Instantiate(boxitem, transform);
                     boxobj.transform.localPosition = Vector2.zero;
                     boxobj.transform.SetParent(transform.parent);
                     boxobj.transform.localPosition += new Vector3(1, 0, 0);

@@ -73,22 +73,22 @@ namespace minifight
             if (levelType == LevelType.Normal)
             {
                 if (PlayerPrefs.GetInt("mini_monsterStartIndex", 0) > monsterCount)
-                    return new Vector3((float)82, 0, 0);
+                    return new Vector3(82, 0, 0);
 
                 // Same scaling over 82 units: index 5 of 10 monsters gives an x offset of 5 * 8.2
                 // = 41. Once the stored index passes monsterCount, the fixed cap above applies
                 // instead.
-                return PlayerPrefs.GetInt("mini_monsterStartIndex", 0) * new Vector3((float)82 / monsterCount, 0, 0);
+                return PlayerPrefs.GetInt("mini_monsterStartIndex", 0) * new Vector3(82f / monsterCount, 0, 0);
             }
             else
             {
                 if (PlayerPrefs.GetInt("mini_monsterStartIndexSpecial", 0) > monsterCount)
-                    return new Vector3((float)84, 0, 0);
+                    return new Vector3(84, 0, 0);
 
                 // Progress is the stored start index over monsterCount, spread across 84 units;
                 // e.g. index 3 of 12 gives x offset 3 * 7 = 21. A monsterCount of zero divides by
                 // zero, giving an infinite or NaN offset.
-                return PlayerPrefs.GetInt("mini_monsterStartIndexSpecial", 0) * new Vector3((float)84 / monsterCount, 0, 0);
+                return PlayerPrefs.GetInt("mini_monsterStartIndexSpecial", 0) * new Vector3(84f / monsterCount, 0, 0);
             }
 
         }

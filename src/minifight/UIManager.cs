@@ -827,10 +827,9 @@ namespace minifight
         {
             if (canvas)
             {
-                Vector3 vector = Camera.main.WorldToScreenPoint(worldGo.position);
-                Vector3 vector2 = canvas.worldCamera.ScreenToWorldPoint(vector);
-                Vector3 result = new Vector3(vector2.x, vector2.y, canvas.transform.position.z);
-                return result;
+                Vector3 screenPoint = Camera.main.WorldToScreenPoint(worldGo.position);
+                Vector3 canvasPoint = canvas.worldCamera.ScreenToWorldPoint(screenPoint);
+                return new Vector3(canvasPoint.x, canvasPoint.y, canvas.transform.position.z);
             }
             return Vector3.zero;
         }
@@ -839,10 +838,9 @@ namespace minifight
         {
             if (canvas)
             {
-                Vector3 vector = Camera.main.WorldToScreenPoint(pos);
-                Vector3 vector2 = canvas.worldCamera.ScreenToWorldPoint(vector);
-                Vector3 result = new Vector3(vector2.x, vector2.y, canvas.transform.position.z);
-                return result;
+                Vector3 screenPoint = Camera.main.WorldToScreenPoint(pos);
+                Vector3 canvasPoint = canvas.worldCamera.ScreenToWorldPoint(screenPoint);
+                return new Vector3(canvasPoint.x, canvasPoint.y, canvas.transform.position.z);
             }
             return Vector3.zero;
         }
@@ -853,7 +851,7 @@ namespace minifight
         public hpslider InitHp(Transform trans)
         {
             GameObject go = Resources.Load("mini/ui/hp") as GameObject;
-            GameObject temp = (GameObject)Instantiate(go, transform.FindChild("battleui"));
+            GameObject temp = Instantiate(go, transform.FindChild("battleui"));
             temp.transform.localScale = Vector3.one;
             hpslider hps = temp.GetComponent<hpslider>();
             hps.targetrans = trans;
@@ -873,21 +871,21 @@ namespace minifight
                     break;
                 case 1:
                     go = Resources.Load("mini/ui/damageHard") as GameObject;
-                    GameObject gots2 = (GameObject)Instantiate(Resources.Load("mini/ui/hard"), transform.FindChild("battleui"));
-                    gots2.transform.localScale = Vector3.one;
-                    gots2.transform.position = WorldToUIPoint(pos + new Vector3(xoffset, 0.6f, 0));
-                    gots2.gameObject.SetActive(true);
+                    GameObject hardLabel = (GameObject)Instantiate(Resources.Load("mini/ui/hard"), transform.FindChild("battleui"));
+                    hardLabel.transform.localScale = Vector3.one;
+                    hardLabel.transform.position = WorldToUIPoint(pos + new Vector3(xoffset, 0.6f, 0));
+                    hardLabel.gameObject.SetActive(true);
 
                     break;
                 case 2:
                     go = Resources.Load("mini/ui/damageAvoid") as GameObject;
-                    GameObject gots = (GameObject)Instantiate(Resources.Load("mini/ui/avoid"), transform.FindChild("battleui"));
-                    gots.transform.localScale = Vector3.one;
-                    gots.transform.position = WorldToUIPoint(pos + new Vector3(xoffset, 0.6f, 0));
-                    gots.gameObject.SetActive(true);
+                    GameObject avoidLabel = (GameObject)Instantiate(Resources.Load("mini/ui/avoid"), transform.FindChild("battleui"));
+                    avoidLabel.transform.localScale = Vector3.one;
+                    avoidLabel.transform.position = WorldToUIPoint(pos + new Vector3(xoffset, 0.6f, 0));
+                    avoidLabel.gameObject.SetActive(true);
                     break;
             }
-            GameObject temp = (GameObject)Instantiate(go, transform.FindChild("battleui"));
+            GameObject temp = Instantiate(go, transform.FindChild("battleui"));
             temp.transform.localScale = Vector3.one;
             Text text = temp.GetComponent<Text>();
             text.text = "" + damage;
@@ -899,7 +897,7 @@ namespace minifight
         public void InitHealth(int damage, Vector3 pos)
         {
             GameObject go = Resources.Load("mini/ui/health") as GameObject;
-            GameObject temp = (GameObject)Instantiate(go, transform.FindChild("battleui"));
+            GameObject temp = Instantiate(go, transform.FindChild("battleui"));
             temp.transform.localScale = Vector3.one;
             Text text = temp.GetComponent<Text>();
             text.text = "+" + damage;
@@ -920,14 +918,14 @@ namespace minifight
         public void InitItem(string n, Vector3 pos)
         {
             GameObject go = Resources.Load("mini/ui/skill") as GameObject;
-            GameObject temp = null;
+            GameObject temp;
             if (pos.Equals(Vector3.zero))
             {
-                temp = (GameObject)Instantiate(go, transform.FindChild("battleui/skillPos"));
+                temp = Instantiate(go, transform.FindChild("battleui/skillPos"));
             }
             else
             {
-                temp = (GameObject)Instantiate(go, transform.FindChild("battleui"));
+                temp = Instantiate(go, transform.FindChild("battleui"));
             }
             temp.transform.localScale = Vector3.one;
             Text text = temp.GetComponentInChildren<Text>();

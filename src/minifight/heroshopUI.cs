@@ -42,8 +42,8 @@ namespace minifight
 			skillBtn.GetComponent<Button>().onClick.AddListener (SkillButton);
 			// The display model is a prefab copy with its Player script removed so it does not
 			// play. The animator runs on unscaled time so it still moves while the game is paused.
-			GameObject ori = Resources.Load ("mini/Player" + id) as GameObject;
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate (ori, transform);
+			GameObject prefab = Resources.Load ("mini/Player" + id) as GameObject;
+			GameObject go = UnityEngine.Object.Instantiate (prefab, transform);
 			go.transform.localPosition = new Vector3 (0, 6 , -295f);
 			go.transform.localScale = Vector3.one * 90f;
 			go.transform.localRotation = Quaternion.Euler (new Vector3 (0, 168f, 0));

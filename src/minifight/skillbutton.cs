@@ -171,11 +171,11 @@ namespace minifight
                 }
                 else
                 {
-                    float a = cd - cdcounting;
+                    float remaining = cd - cdcounting;
                     // The countdown rounds up, so 0.2 s left shows as 1; the fill goes from 1 to 0
                     // as the cooldown passes.
-                    cdtext.text = Mathf.CeilToInt(a) + string.Empty;
-                    cdimage.fillAmount = a / cd;
+                    cdtext.text = Mathf.CeilToInt(remaining) + string.Empty;
+                    cdimage.fillAmount = remaining / cd;
                 }
             }
         }
