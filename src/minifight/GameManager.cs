@@ -1553,7 +1553,7 @@ public class GameManager : MonoBehaviour
 					playerlist[i].RefreshAttribute();
 					// && binds tighter than ||, so the old pet is checked only when there was a
 					// pet before.
-					if(petinfo.skillType == 3 || lastpet > -1 && localdata.GetPetInfo(lastpet + 1).skillType == 3) {
+					if(petinfo.skillType == (int)Addition.Life || lastpet > -1 && localdata.GetPetInfo(lastpet + 1).skillType == (int)Addition.Life) {
 						if(lasthppercent[i] > 0) {
 							playerlist[i].attribute.hp = Mathf.FloorToInt(playerlist[i].attribute.maxhp * lasthppercent[i]);
 							GetInstance().savedata.UpdateHeroSave(playerlist[i].attribute);

@@ -444,24 +444,24 @@ namespace minifight
                 PetInfo pet = GameManager.GetInstance().localdata.GetPetInfo(mini_pet + 1);
                 // pet.skillType is cast straight to Addition, so the pet table's numbering must
                 // match that enum.
-                Addition s = (Addition)pet.skillType;
-                if (s == Addition.Attack)
+                Addition addition = (Addition)pet.skillType;
+                if (addition == Addition.Attack)
                 {
                     addAttPer += pet.skillNum;
                 }
-                else if (s == Addition.Defense)
+                else if (addition == Addition.Defense)
                 {
                     addDefPer += pet.skillNum;
                 }
-                else if (s == Addition.Life)
+                else if (addition == Addition.Life)
                 {
                     addLifePer += pet.skillNum;
                 }
-                else if (s == Addition.Skill)
+                else if (addition == Addition.Skill)
                 {
                     addSkillPer += pet.skillNum;
                 }
-                else if (s == Addition.AttSpeed)
+                else if (addition == Addition.AttSpeed)
                 {
                     addAttSpeedPer += pet.skillNum;
                 }
